@@ -69,6 +69,7 @@ public class AI : InputController {
         } else {
             Debug.LogWarning("can't find player");
         }
+        Setup();
     }
 
     /// <summary>
@@ -104,6 +105,11 @@ public class AI : InputController {
 
         leftObj.GetComponent<RegisterTrigger>().controller = this;
         rightObj.GetComponent<RegisterTrigger>().controller = this;
+        foreach (RegisterTrigger rt in new RegisterTrigger[] { leftObj.GetComponent<RegisterTrigger>(), rightObj.GetComponent<RegisterTrigger>() }) {
+            rt.TriggerEnter += OnTriggerEnterFake;
+            rt.TriggerStay += OnTriggerStayFake;
+            rt.TriggerExit += OnTriggerExitFake;
+        }
     }
 
     void Update() {

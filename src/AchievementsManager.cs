@@ -186,9 +186,15 @@ public class AchievementsManager : MonoBehaviour {
 	}
 
 	public void AddToAchievement(AchievementType type, int amountToAdd){
+		Achievement a = FindAchievement(type);
+		if(a != null && a.isActiveAchievement){
+			a.currentValue += amountToAdd;
+			a.CheckAchievement();
+		}
 	}
 
 	public void AddToWeaponAchievement(AchievementType type, PlayerManager.UnlockableType unlockableWeaponType){
+		AddToAchievement(type, 1);
 	}
 	
 	public void HazardCoinCollected(Transform hazardTransform){
@@ -203,6 +209,11 @@ public class AchievementsManager : MonoBehaviour {
 	}
 	
 	public void ProcessAchievements(){
+		// Each hazard coin-collected since the last run counts once for Trap.
+		if(hazardsCollected.Count > 0){
+			AddToAchievement(AchievementType.Trap, hazardsCollected.Count);
+			hazardsCollected.Clear();
+		}
 	}
 	
 	public void Update(){

@@ -190,7 +190,7 @@ public class MovementController : BaseController {
 
 	public void FindAcceleration() {
 		
-		if (gyroManager.state == GyroManager.State.Active) {
+		if (gyroManager.state == GyroManager.GyroState.Riding) {
 			
 			// Recovery gets slower as the factor rises, so most of the lost acceleration comes
 			// back early and the last quarter returns very slowly.
@@ -208,7 +208,7 @@ public class MovementController : BaseController {
 			}
 		}
 		else {
-			// Outside the Active state the factor falls to zero almost at once.
+			// Outside the Riding state the factor falls to zero almost at once.
 			accelerationFactor = Mathf.Lerp(accelerationFactor,0,GameManager.GetDelta()*80);
 		}
 	}
@@ -365,11 +365,11 @@ public class MovementController : BaseController {
 	
 	public void ResetGyroToCurrentChunk() {
 		// Needs at least three path nodes and a current chunk, which is set only for the player.
-		transform.position = currentChunk.pathNodes[1].position;
+		transform.position = ((Transform)currentChunk.pathNodes[1]).position;
 		Quaternion newRotation;
 		
-		Transform point1 = currentChunk.pathNodes[1];
-		Transform point2 = currentChunk.pathNodes[2];
+		Transform point1 = (Transform)currentChunk.pathNodes[1];
+		Transform point2 = (Transform)currentChunk.pathNodes[2];
 		
 		newRotation = Quaternion.LookRotation(point2.position - point1.position);
 		
