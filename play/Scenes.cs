@@ -50,7 +50,7 @@ public static class Scenes
 		new GameObject("OpponentManager").AddComponent<OpponentManager>().opponentPrefab = (GameObject)Resources.Load("Riders/Opponent");
 
 		GameObject player = Spawn("Riders/Player", "Player");
-		player.transform.position = new Vector3(6, 0.05f, -20);
+		player.transform.position = new Vector3(3.5f, 0.05f, -20);
 		player.transform.eulerAngles = new Vector3(0, 180, 0);
 
 		Spawn("UI/HUD", "HUD");

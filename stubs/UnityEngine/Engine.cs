@@ -297,7 +297,7 @@ namespace UnityEngine
 				comp.destroyed = true;
 				comp.owner.components.Remove(comp);
 				MonoBehaviour m = comp as MonoBehaviour;
-				if (m != null) {
+				if ((object)m != null) {
 					StopCoroutines(m, null);
 					if (m.awoken) Invoke(m, "OnDestroy", null, false);
 				}
