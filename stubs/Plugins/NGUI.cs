@@ -29,7 +29,13 @@ public class UIImageButton : MonoBehaviour
 public class UISlider : MonoBehaviour
 {
 	public GameObject eventReceiver;
-	public float sliderValue = 1f;
+	float value = 1f;
+
+	/// <summary>Kept within 0..1, as NGUI's slider does.</summary>
+	public float sliderValue {
+		get { return value; }
+		set { this.value = Mathf.Clamp01(value); }
+	}
 
 	/// <summary>A drag by the user moves the value by the drag's x (in slider widths) and tells the receiver.</summary>
 	void OnDrag(Vector2 delta) {

@@ -31,6 +31,7 @@ namespace UnityEngine
 			else if (File.Exists(file + ".obj")) asset = Mesh.FromObj(File.ReadAllText(file + ".obj"));
 			else if (File.Exists(file + ".wav")) asset = AudioClip.FromWav(File.ReadAllBytes(file + ".wav"));
 			else if (File.Exists(file + ".mat")) asset = Material.FromMat(File.ReadAllText(file + ".mat"));
+			else if (File.Exists(file + ".physicmaterial")) asset = new PhysicMaterial();
 			if ((object)asset != null && !(asset is GameObject)) asset.name = Path.GetFileName(path);
 			cache[path] = asset;
 			return asset;

@@ -1,0 +1,421 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Xml;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace RuleTests;
+
+/// <summary>
+/// Rules the jobs rest on, one class a part, each through the Game scene that play builds.
+/// </summary>
+static class RuleHelp
+{
+	/// <summary>A private static or instance field, for rules that have no public entry.</summary>
+	public static object Field(Type type, object target, string name) {
+		return type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(target);
+	}
+
+	public static XmlDocument Xml(string text) {
+		XmlDocument doc = new XmlDocument();
+		doc.LoadXml(text);
+		return doc;
+	}
+
+	public static GyroManager Player { get { return GameManager.instance.player; } }
+
+	/// <summary>A computer rider on the road some way ahead of the player, started.</summary>
+	public static GyroManager Opponent(float ahead) {
+		Transform p = Player.transform;
+		GameObject o = (GameObject)Object.Instantiate(Resources.Load("Riders/Opponent"), p.position + p.forward * ahead, p.rotation);
+		Run.Seconds(Run.Frame);
+		return o.GetComponent<GyroManager>();
+	}
+
+	public static Collider Thing(string name, string tag) {
+		GameObject go = new GameObject(name, typeof(BoxCollider));
+		go.tag = tag;
+		go.transform.position = new Vector3(90000, 0, 0);
+		return go.GetComponent<BoxCollider>();
+	}
+}
+
+public class StatManagerRules
+{
+	[Theory]
+	[InlineData("Baseball Bat", StatManager.Type.Power, 1, "damageAttack", "40")]
+	[InlineData("Baseball Bat", StatManager.Type.Rate, 6, "coolDownValue", "0.5")]
+	[InlineData("Baseball Bat", StatManager.Type.Power, 7, null, null)]
+	[InlineData("Jetpack", StatManager.Type.Power, 0, null, null)]
+	public void GetStatsForLevel_IndexesTheLevels_NullPastTheEndOrForAnUnknownItem(string item, StatManager.Type type, int level, string key, string expected) {
+		Run.Start("Game");
+		Hashtable stats = StatManager.GetStatsForLevel(item, type, level);
+		if (key == null) Assert.Null(stats);
+		else Assert.Equal(expected, stats[key]);
+	}
+
+	[Fact]
+	public void LoadStats_IsRangedOnlyForOne_AndNoEntryWithoutTheAttribute() {
+		Run.Start("Game");
+		StatManager.LoadStats(RuleHelp.Xml("<data><weapon name='A' spriteName='a' isRanged='1'><power><level price='5'/></power></weapon>"
+			+ "<weapon name='B' spriteName='b' isRanged='true'/><weapon name='C' spriteName='c'/></data>"), "weapon");
+		Assert.True(StatManager.GetIsRangedForWeapon("A"));
+		Assert.False(StatManager.GetIsRangedForWeapon("B"));
+		Assert.Throws<KeyNotFoundException>(() => StatManager.GetIsRangedForWeapon("C"));
+		Assert.Equal("5", StatManager.GetStatsForLevel("A", StatManager.Type.Power, 0)["price"]);
+	}
+
+	[Fact]
+	public void SpawnRates_ComeFromTheGameElement_TrapRateCutToWhole() {
+		Run.Start("Game");
+		Assert.Equal(6f, StatManager.spawnEnemyRate);
+		Assert.Equal(1f, StatManager.spawnJumpRate);
+		Assert.Equal(2, StatManager.spawnTrapRate);
+		StatManager.LoadGameplayStats(RuleHelp.Xml("<data><game spawnEnemyRate='2.5' spawnJumpRate='0.5' spawnTrapRate='3.7'/></data>"));
+		Assert.Equal(2.5f, StatManager.spawnEnemyRate);
+		Assert.Equal(0.5f, StatManager.spawnJumpRate);
+		Assert.Equal(3, StatManager.spawnTrapRate);
+	}
+}
+
+public class AchievementRules
+{
+	static Achievement Find(AchievementsManager.AchievementType type) { return AchievementsManager.instance.FindAchievement(type); }
+
+	[Fact]
+	public void CheckAchievement_GainsOneLevelACall_AndStopsWhenAllLevelsAreComplete() {
+		Run.Start("Game");
+		Achievement jump = Find(AchievementsManager.AchievementType.Jump);	// 7, 30, 90; value kept on level-up
+		jump.currentValue = 100;
+		jump.CheckAchievement();
+		Assert.Equal(1, jump.currentLevel);
+		Assert.Equal(100, jump.currentValue);
+		Assert.Equal(100f / 30f * 100f, jump.percentComplete, 3);
+		jump.CheckAchievement();
+		jump.CheckAchievement();
+		Assert.Equal(3, jump.currentLevel);
+		Assert.True(jump.allLevelsComplete);
+		jump.CheckAchievement();
+		Assert.Equal(3, jump.currentLevel);
+	}
+
+	[Fact]
+	public void CheckAchievement_StartsTheValueAgainOnLevelUpWhereResetEachLevel() {
+		Run.Start("Game");
+		Achievement goons = Find(AchievementsManager.AchievementType.Goons);	// 10, 15, ...; reset each level
+		goons.currentValue = 12;
+		goons.CheckAchievement();
+		Assert.Equal(1, goons.currentLevel);
+		Assert.Equal(0, goons.currentValue);
+		Assert.Equal(0f, goons.percentComplete);
+	}
+
+	[Theory]
+	[InlineData(AchievementsManager.AchievementType.Jump, 15, 50f)]	// cumulative: 50% of 30
+	[InlineData(AchievementsManager.AchievementType.Trap, 0, 0f)]	// not cumulative: value stays, percent recomputed
+	public void SetPreviousPlaythroughValues_RestoresTheValueOnlyForCumulative(AchievementsManager.AchievementType type, int value, float percentAfterCheck) {
+		Run.Start("Game");
+		Achievement a = Find(type);
+		a.SetPreviousPlaythroughValues(1, 50f);
+		Assert.Equal(1, a.currentLevel);
+		Assert.Equal(50f, a.percentComplete);
+		Assert.Equal(value, a.currentValue);
+		a.CheckAchievement();
+		Assert.Equal(percentAfterCheck, a.percentComplete, 3);
+		Assert.Equal(1, a.currentLevel);
+	}
+
+	[Fact]
+	public void ResetNonCumulativeAchievements_ClearsOnlyTheValuesOfNonCumulative() {
+		Run.Start("Game");
+		Achievement trap = Find(AchievementsManager.AchievementType.Trap), jump = Find(AchievementsManager.AchievementType.Jump);
+		trap.currentLevel = 2;
+		trap.currentValue = 3;
+		jump.currentValue = 5;
+		AchievementsManager.instance.ResetNonCumulativeAchievements();
+		Assert.Equal(0, trap.currentValue);
+		Assert.Equal(2, trap.currentLevel);
+		Assert.Equal(5, jump.currentValue);
+	}
+
+	[Fact]
+	public void AddToAchievement_CountsOnlyForActiveAchievements() {
+		Run.Start("Game");
+		AchievementsManager.instance.AddToAchievement(AchievementsManager.AchievementType.Distance, 5000);	// inactive
+		AchievementsManager.instance.AddToAchievement(AchievementsManager.AchievementType.Ride, 1600);
+		AchievementsManager.instance.AddToAchievement(AchievementsManager.AchievementType.RunAttempts, 1);	// none of that type
+		Assert.Equal(0, Find(AchievementsManager.AchievementType.Distance).currentValue);
+		Assert.Equal(0, Find(AchievementsManager.AchievementType.Distance).currentLevel);
+		Assert.Equal(1600, Find(AchievementsManager.AchievementType.Ride).currentValue);
+		Assert.Equal(1, Find(AchievementsManager.AchievementType.Ride).currentLevel);
+	}
+
+	[Fact]
+	public void ProcessAchievements_CountsEachCoinCollectedHazardOnceForTrap_ThenClears() {
+		Run.Start("Game");
+		AchievementsManager am = AchievementsManager.instance;
+		Transform gas = new GameObject("gas").transform, tesla = new GameObject("tesla").transform;
+		am.HazardCoinCollected(gas);
+		am.HazardCoinCollected(gas);
+		am.HazardCoinCollected(tesla);
+		am.ProcessAchievements();
+		Assert.Equal(2, Find(AchievementsManager.AchievementType.Trap).currentValue);
+		Assert.Empty(am.hazardsCollected);
+		am.ProcessAchievements();
+		Assert.Equal(2, Find(AchievementsManager.AchievementType.Trap).currentValue);
+	}
+}
+
+public class HighScoreRules
+{
+	/// <summary>
+	/// TOP2..TOP4 are missing and read 0; the new distance goes in once and the smallest drops out.
+	/// (An equal distance is not inserted at its equal, but that leaves the same five values.)
+	/// </summary>
+	[Fact]
+	public void UpdateLocalHighScore_InsertsOnce_AndKeepsTheFiveBestDescending() {
+		Run.Start("Game", s => {
+			PlayerPrefs.SetFloat("TOP0", 500f);
+			PlayerPrefs.SetFloat("TOP1", 300f);
+		});
+		GameObject screen = (GameObject)Object.Instantiate(Resources.Load("Menus/GameOver"));
+		screen.GetComponent<GameOverUIManager>().UpdateLocalHighScore(400f);
+		Assert.Equal("500,400,300,0,0", string.Join(",", Enumerable.Range(0, 5).Select(i => PlayerPrefs.GetFloat("TOP" + i, -1))));
+	}
+}
+
+public class UpgradeCountRules
+{
+	static ArrayList Levels(params int[] prices) {
+		ArrayList levels = new ArrayList();
+		foreach (int p in prices) levels.Add(new Hashtable { { "price", p.ToString() } });
+		return levels;
+	}
+
+	[Theory]
+	[InlineData(1000, "3", true)]
+	[InlineData(0, "0", false)]
+	public void GameOver_CountsAffordableUpgrades_AndHidesTheBadgeAtNone(int money, string shown, bool badge) {
+		Run.Start("Game", s => {
+			PlayerManager.PlayerMoney = money;
+			PlayerPrefs.SetInt("Shrink Ray Gun_Power", 6);
+			PlayerPrefs.SetInt("Shrink Ray Gun_Rate", 5);
+		});
+		Hashtable power = (Hashtable)RuleHelp.Field(typeof(StatManager), null, "PowerLevelDictionary");
+		Hashtable rate = (Hashtable)RuleHelp.Field(typeof(StatManager), null, "RateLevelDictionary");
+		power.Clear();
+		rate.Clear();
+		power["Baseball Bat"] = Levels(100, 1000);	// saved level 1: 1000, just affordable
+		power["Flail"] = Levels(1001);	// too dear
+		power["Shrink Ray Gun"] = Levels(10, 10, 10, 10, 10, 10, 10);	// level 6: not counted
+		rate["Shrink Ray Gun"] = Levels(10, 10, 10, 10, 10, 10, 10);	// level 5: counted
+		power["Flamethrower"] = Levels(0);	// free: not counted
+		power["Bomb"] = Levels(10);	// token: power counted
+		rate["Bomb"] = Levels(10);	// token: rate not counted
+		GameObject screen = (GameObject)Object.Instantiate(Resources.Load("Menus/GameOver"));
+		Run.Seconds(Run.Frame);
+		GameObject number = screen.GetComponent<GameOverUIManager>().UpgradeNumberObject;
+		Assert.Equal(shown, number.GetComponentsInChildren<UILabel>(true)[0].text);
+		Assert.Equal(badge, number.activeSelf);
+	}
+}
+
+public class ChunkRules
+{
+	[Fact]
+	public void Except_GivesTheSymmetricDifference_AFirstThenB_WithoutDuplicates() {
+		Run.Start("Game");
+		Chunk chunk = ChunkManager.instance.GetComponentInChildren<Chunk>();
+		List<string> diff = chunk.Except(new List<string> { "Transform", "MeshFilter", "BoxCollider", "BoxCollider", "Light" },
+			new List<string> { "MeshCollider", "MeshFilter", "MeshCollider", "OutOfBounds" });
+		Assert.Equal(new[] { "Transform", "BoxCollider", "Light", "MeshCollider", "OutOfBounds" }, diff);
+	}
+
+	static Transform Child(Transform parent, string name) {
+		Transform t = new GameObject(name).transform;
+		t.parent = parent;
+		return t;
+	}
+
+	[Fact]
+	public void NodeNumbering_Runs001To009Then010On_AndStopsAtTheFirstGap() {
+		Run.Start("Game");
+		GameObject piece = new GameObject("piece");
+		piece.active = false;
+		Transform start = Child(piece.transform, "CONNECTOR_START");
+		Child(start, "piece");
+		Child(start, "COLLISION_FLOOR").gameObject.AddComponent<MeshCollider>().sharedMesh = (Mesh)Resources.Load("Meshes/road_strip");
+		Child(start, "COLLISION_WALLS").gameObject.AddComponent<MeshCollider>().sharedMesh = (Mesh)Resources.Load("Meshes/road_walls");
+		foreach (int n in new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 13 }) {
+			Child(start, "NODE" + n.ToString("000"));
+			Child(start, "NODE_OBSTACLE" + n.ToString("000"));
+		}
+		Chunk chunk = piece.AddComponent<Chunk>();
+		piece.active = true;
+		Run.Seconds(Run.Frame);
+
+		string[] expected = Enumerable.Range(1, 11).Select(n => n.ToString("000")).ToArray();
+		Assert.Equal(expected.Select(n => "NODE" + n), chunk.pathNodes.Cast<Transform>().Select(t => t.name));
+		Assert.Equal("CONNECTOR_START", piece.transform.Find("CONNECTOR_START/NODE013").parent.name);
+		Assert.Equal(expected.Select(n => "NODE_OBSTACLE" + n), chunk.obstaclesNodes.Select(t => t.name));
+	}
+}
+
+public class ObstacleManagerRules
+{
+	[Theory]
+	[InlineData("Obstacles/obstacle_gasleak", 4, 10)]
+	[InlineData("Obstacles/obstacle_ramp", 1, 13)]
+	public void PutRandomObstacle_UsesTheRigSlotsOfTheKind_AndKeepsSixSlotsApart(string prefab, int low, int high) {
+		Run.Start("Game");
+		ObstacleManager om = ObstacleManager.instance;
+		om.obstacles = new List<GameObject> { (GameObject)Resources.Load(prefab) };
+		StatManager.spawnJumpRate = 1000f;	// a rig on every other node
+		Transform chunk = ChunkManager.instance.transform.Find(Scenes.trackPieces[1]);
+		om.RemoveAllObstaclesOnChunk(chunk);
+		for (int i = 0; i < 5; i++) om.PutRandomObstacle(chunk);
+
+		Obstacle[] placed = chunk.GetComponentsInChildren<Obstacle>();
+		Assert.True(placed.Length > 40);
+		Func<Obstacle, int> slot = o => int.Parse(o.transform.parent.name.Substring("NODE_OBSTACLE".Length));
+		int[] slots = placed.Select(slot).ToArray();
+		Assert.Equal(low, slots.Min());
+		Assert.Equal(high, slots.Max());
+		int pairs = 0;
+		foreach (IGrouping<Transform, Obstacle> rig in placed.GroupBy(o => o.transform.parent.parent)) {
+			int[] s = rig.Select(slot).ToArray();
+			if (s.Length < 2) continue;
+			pairs++;
+			Assert.True(Math.Abs(s[0] - s[1]) >= 6, string.Join(",", s));
+		}
+		Assert.True(pairs > 0);
+	}
+}
+
+public class HealthRules
+{
+	[Fact]
+	public void Shield_TakesTheWholeHit_AndBreaksWhenItsStrengthIsUsedUp() {
+		Run.Start("Game");
+		GyroManager player = RuleHelp.Player;
+		player.pm.ActivatePowerup("Shield");	// level 0: strength 100
+		player.life.TakeDamage(60f, PlayerManager.UnlockableType.BaseBallBat);
+		Assert.Equal(100f, player.life.health);
+		Assert.True(player.pm.hasShield());
+		player.life.TakeDamage(60f, PlayerManager.UnlockableType.BaseBallBat);
+		Assert.Equal(100f, player.life.health);
+		Assert.False(player.pm.hasShield());
+		player.life.TakeDamage(30f, PlayerManager.UnlockableType.BaseBallBat);
+		Assert.Equal(70f, player.life.health);
+	}
+
+	[Fact]
+	public void Damage_StopsRegenerationForTenSeconds() {
+		Run.Start("Game");
+		StatManager.spawnEnemyRate = 1e6f;
+		HealthController life = RuleHelp.Player.life;
+		life.TakeDamage(50f, PlayerManager.UnlockableType.BaseBallBat);
+		Assert.False(life.regenerating);
+		Run.Seconds(9.5f);
+		Assert.Equal(50f, life.health);
+		Run.Seconds(1f);
+		Assert.True(life.regenerating);
+		Assert.True(life.health > 50f);
+	}
+
+	static int CoinsAround(Vector3 at) { return Physics.OverlapSphere(at, 3f, 1 << 15).Length; }
+
+	[Fact]
+	public void WeaponKill_CountsOnceAndDropsCoins_OtherDamageKillsWithoutCounting() {
+		Run.Start("Game");
+		GyroManager goon = RuleHelp.Opponent(30f), other = RuleHelp.Opponent(-30f);
+		WeaponObject bat = new WeaponObject { weaponName = "Baseball Bat", weaponType = PlayerManager.UnlockableType.BaseBallBat };
+		Achievement goons = AchievementsManager.instance.FindAchievement(AchievementsManager.AchievementType.Goons);
+
+		goon.life.TakeDamage(150f, bat);
+		goon.life.TakeDamage(150f, bat);
+		Assert.Equal(GyroManager.GyroState.Dead, goon.state);
+		Assert.Equal(1, GameManager.instance.enemiesKilled);
+		Assert.Equal(1, goons.currentValue);
+		Assert.Equal(2 * goon.goonType, CoinsAround(goon.transform.position));
+
+		other.life.TakeDamage(150f, PlayerManager.UnlockableType.Bomb);
+		Assert.Equal(GyroManager.GyroState.Dead, other.state);
+		Assert.Equal(1, GameManager.instance.enemiesKilled);
+		Assert.Equal(1, goons.currentValue);
+		Assert.Equal(0, CoinsAround(other.transform.position));
+	}
+}
+
+public class CooldownRules
+{
+	[Fact]
+	public void Attack_IsRefusedDuringItsCooldown_WhichTheAttackSlidersShow() {
+		Run.Start("Game");
+		AttackController attack = RuleHelp.Player.attack;	// bat, rate level 0: 1.5 s
+		attack.AttackLeft();
+		Run.Seconds(0.7f);	// swing over, hit registered at 0.3 s
+		Assert.False(attack._isAttacking);
+		attack.AttackLeft();
+		Assert.False(attack._isAttacking);
+		float percent = attack.coolDownPercent;
+		Assert.InRange(percent, 0.6f, 0.8f);
+		Assert.Equal(percent, GameUIManager.instance._leftCooldown.sliderValue);
+		Assert.Equal(percent, GameUIManager.instance._rightCooldown.sliderValue);
+		Run.Seconds(1.2f);
+		Assert.Equal(0f, GameUIManager.instance._leftCooldown.sliderValue);
+		attack.AttackLeft();
+		Assert.True(attack._isAttacking);
+	}
+
+	[Fact]
+	public void Boost_WaitsForItsCooldown_WhichTheBoostSliderShows() {
+		Run.Start("Game");
+		GyroManager player = RuleHelp.Player;
+		Run.Seconds(1f);
+		player.Boost();	// locked while the head start is offered
+		Assert.False(player.canBoost);
+		Run.Seconds(4.5f);
+		Assert.True(player.canBoost);
+		player.Boost();	// level 0: 5 s
+		float next = player.nextBoostAvailable;
+		Assert.Equal(Time.time + 5f, next, 3);
+		Run.Seconds(1f);
+		player.Boost();
+		Assert.Equal(next, player.nextBoostAvailable);
+		Assert.InRange(player.boostCooldownPercent, 0.75f, 0.85f);
+		Assert.Equal(player.boostCooldownPercent, GameUIManager.instance._boostCooldown.sliderValue);
+		Run.Seconds(4.5f);
+		Assert.True(player.canBoost);
+		Assert.Equal(0f, GameUIManager.instance._boostCooldown.sliderValue);
+	}
+}
+
+public class TurnPriorityRules
+{
+	[Theory]
+	[InlineData(AI.TurnPriority.None, true, "Wall", true, AI.TurnPriority.LeftWall)]
+	[InlineData(AI.TurnPriority.LeftObstacle, false, "Wall", false, AI.TurnPriority.RightWall)]
+	[InlineData(AI.TurnPriority.LeftWall, false, "Wall", true, AI.TurnPriority.LeftWall)]
+	[InlineData(AI.TurnPriority.LeftWall, false, "Wall", false, AI.TurnPriority.LeftWall)]
+	[InlineData(AI.TurnPriority.RightWall, true, "Wall", true, AI.TurnPriority.RightWall)]
+	[InlineData(AI.TurnPriority.RightWall, true, "Wall", false, AI.TurnPriority.RightWall)]
+	[InlineData(AI.TurnPriority.None, true, "obstacle_ramp", true, AI.TurnPriority.LeftObstacle)]
+	[InlineData(AI.TurnPriority.RightWall, true, "obstacle_ramp", true, AI.TurnPriority.RightWall)]
+	[InlineData(AI.TurnPriority.None, false, "obstacle_ramp", false, AI.TurnPriority.None)]
+	[InlineData(AI.TurnPriority.None, false, "obstacle_rail", false, AI.TurnPriority.RightObstacle)]
+	[InlineData(AI.TurnPriority.RightObstacle, true, "obstacle_rail", false, AI.TurnPriority.RightObstacle)]
+	[InlineData(AI.TurnPriority.None, true, "obstacle_rail", true, AI.TurnPriority.None)]
+	public void SideSensors_SetTheTurnPriority(AI.TurnPriority before, bool left, string touched, bool enter, AI.TurnPriority after) {
+		Run.Start("Game");
+		AI ai = RuleHelp.Opponent(30f).ai;
+		Collider col = touched == "Wall" ? RuleHelp.Thing("wall", "Wall") : RuleHelp.Thing(touched + "(Clone)", "Obstacle");
+		ai.priorityAction = before;
+		(left ? ai.leftSensor : ai.rightSensor).SendMessage(enter ? "OnTriggerEnter" : "OnTriggerStay", col);
+		Assert.Equal(after, ai.priorityAction);
+	}
+}
