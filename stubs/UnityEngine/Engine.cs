@@ -165,7 +165,7 @@ namespace UnityEngine
 		internal static void ActiveChanged(GameObject go) {
 			foreach (Component c in go.GetComponentsInChildren<Component>(true)) {
 				if (c.owner.activeInHierarchy) TryAwake(c);
-				else if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c, null);
+				else if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c);
 			}
 		}
 
@@ -232,16 +232,16 @@ namespace UnityEngine
 			}
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
-			Coroutine co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
+			Coroutine co = new Coroutine { owner = owner, routine = routine };
 			coroutines.Add(co);
 			Advance(co);
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, string methodName) {
+		internal static void StopCoroutines(MonoBehaviour owner) {
 			foreach (Coroutine co in coroutines) {
-				if (co.owner == (object)owner && (methodName == null || co.methodName == methodName)) co.done = true;
+				if (co.owner == (object)owner) co.done = true;
 			}
 			coroutines.RemoveAll(co => co.done);
 		}
@@ -298,7 +298,7 @@ namespace UnityEngine
 				comp.owner.components.Remove(comp);
 				MonoBehaviour m = comp as MonoBehaviour;
 				if ((object)m != null) {
-					StopCoroutines(m, null);
+					StopCoroutines(m);
 					if (m.awoken) Invoke(m, "OnDestroy", null, false);
 				}
 				return;
@@ -498,13 +498,8 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
 		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-		public static string GetString(string key) { return Get(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static void SetString(string key, string value) { Set(key, value); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 
 		public static void Save() {
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -541,14 +536,12 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		/// <summary>When false, log lines are dropped (the host may quiet them).</summary>
-		public static bool printLogs = true;
 		public static void Log(object message) { Print("", message); }
 		public static void LogWarning(object message) { Print("Warning: ", message); }
 		public static void LogError(object message) { Print("Error: ", message); }
 		public static void Break() { }
 		static void Print(string kind, object message) {
-			if (printLogs) Console.WriteLine(kind + message);
+			Console.WriteLine(kind + message);
 		}
 	}
 

@@ -226,7 +226,6 @@ public class Rigidbody : Component {
 	public float drag;
 	public float mass = 1;
 	public bool useGravity = true;
-	public bool isKinematic;
 	// Acceleration gathered from Force/Acceleration pushes, applied at the next physics step.
 	Vector3 pendingAccel;
 
@@ -281,7 +280,7 @@ public static class Physics {
 	internal static void Step(float dt) {
 		List<Collider> cols = Active();
 		foreach (Rigidbody rb in Engine.Live<Rigidbody>().ToArray()) {
-			if (rb != null && !rb.isKinematic) Move(rb, dt, cols);
+			if (rb != null) Move(rb, dt, cols);
 		}
 		Triggers(cols);
 	}

@@ -20,11 +20,6 @@ public class Renderer : Component {
 		set { shared = value != null ? (Material[])value.Clone() : new Material[0]; }
 	}
 
-	public Material sharedMaterial {
-		get { return shared.Length > 0 ? shared[0] : null; }
-		set { SetFirst(value); }
-	}
-
 	public Material[] materials {
 		get {
 			for (int i = 0; i < shared.Length; i++) Own(i);

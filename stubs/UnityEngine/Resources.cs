@@ -19,7 +19,7 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
 		/// <summary>The folder assets are read from: Resources beside the program.</summary>
-		public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+		static readonly string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static Object Load(string path) {
 			Object asset;

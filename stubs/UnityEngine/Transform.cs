@@ -48,8 +48,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public Transform Find(string path) {
@@ -93,7 +91,6 @@ namespace UnityEngine
 			return Divide(Quaternion.Inverse(localRotation) * (q - localPosition), localScale);
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		/// <summary>Turns about an axis given in local space by an angle in radians.</summary>
 		public void RotateAroundLocal(Vector3 axis, float angle) {
