@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace UnityEngine {
 
-public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 
 public class AnimationEvent {
 	public string functionName;
@@ -185,7 +185,6 @@ public class Animation : Behaviour {
 		float now = old + step;
 		switch (s.wrapMode) {
 			case WrapMode.Loop:
-			case WrapMode.PingPong:
 				if (len <= 0) { s.time = 0; return; }
 				// Events on each pass; a very short clip fires at most a few passes a frame.
 				for (int pass = 0; now > len && pass < 16; pass++) {

@@ -79,6 +79,5 @@ public class Mesh : Object {
 
 public class MeshFilter : Component {
 	public Mesh sharedMesh;
-	public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 }
 }

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
 
-public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+public enum ForceMode { VelocityChange }
 
 public class PhysicMaterial : Object {
 }
@@ -224,25 +224,10 @@ public class MeshCollider : Collider {
 public class Rigidbody : Component {
 	public Vector3 velocity;
 	public float drag;
-	public float mass = 1;
-	public bool useGravity = true;
-	// Acceleration gathered from Force/Acceleration pushes, applied at the next physics step.
-	Vector3 pendingAccel;
 
-	public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) {
-		float m = mass > 0 ? mass : 1;
-		switch (mode) {
-			case ForceMode.Force: pendingAccel += force / m; break;
-			case ForceMode.Acceleration: pendingAccel += force; break;
-			case ForceMode.Impulse: velocity += force / m; break;
-			case ForceMode.VelocityChange: velocity += force; break;
-		}
-	}
-
-	internal Vector3 TakeAccel() {
-		Vector3 a = pendingAccel;
-		pendingAccel = Vector3.zero;
-		return a;
+	/// <summary>The scripts push only by a change of velocity, which applies at once.</summary>
+	public void AddForce(Vector3 force, ForceMode mode) {
+		velocity += force;
 	}
 }
 
@@ -286,8 +271,7 @@ public static class Physics {
 	}
 
 	static void Move(Rigidbody rb, float dt, List<Collider> cols) {
-		Vector3 v = rb.velocity + rb.TakeAccel() * dt;
-		if (rb.useGravity) v += gravity * dt;
+		Vector3 v = rb.velocity + gravity * dt;
 		v *= Mathf.Clamp01(1 - rb.drag * dt);
 		Transform t = rb.transform;
 		Vector3 old = t.position;

@@ -95,11 +95,6 @@ public class Material : Object {
 		set { textures["_MainTex"] = value; }
 	}
 
-	public Color color {
-		get { return GetColor("_Color"); }
-		set { SetColor("_Color", value); }
-	}
-
 	public Color GetColor(string propertyName) {
 		Color c;
 		return colors.TryGetValue(propertyName, out c) ? c : default(Color);
