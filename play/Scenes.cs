@@ -20,9 +20,16 @@ public static class Scenes
 		return go;
 	}
 
-	static void BuildGame() {
+	/// <summary>
+	/// The objects every scene holds and the first one keeps; a later scene's copies destroy themselves.
+	/// </summary>
+	static void BuildKept() {
 		Spawn("UI/Loader", "Loader");
 		new GameObject("GlobalObject", typeof(GlobalObject), typeof(AudioSource), typeof(StatManager), typeof(AchievementsManager));
+	}
+
+	static void BuildGame() {
+		BuildKept();
 		new GameObject("GameManager", typeof(GameManager));
 
 		AssetManager assets = new GameObject("AssetManager").AddComponent<AssetManager>();
@@ -57,12 +64,15 @@ public static class Scenes
 	}
 
 	static void BuildMainMenu() {
+		BuildKept();
 		Spawn("MainMenu/Chrome", "Chrome");
 	}
 
 	static void BuildStore() {
+		BuildKept();
+		Spawn("Menus/Store", "Store");
 		PlayerManager.UnlockableType[] weapons = { PlayerManager.UnlockableType.BaseBallBat, PlayerManager.UnlockableType.Flail, PlayerManager.UnlockableType.ShrinkRay, PlayerManager.UnlockableType.Flamethrower };
-		PlayerManager.UnlockableType[] powerups = { PlayerManager.UnlockableType.Magnet, PlayerManager.UnlockableType.Shield };
+		PlayerManager.UnlockableType[] powerups = { PlayerManager.UnlockableType.Magnet, PlayerManager.UnlockableType.Shield, PlayerManager.UnlockableType.Boost };
 		PlayerManager.UnlockableType[] tokens = { PlayerManager.UnlockableType.Bomb, PlayerManager.UnlockableType.HeadStart, PlayerManager.UnlockableType.Revive };
 		foreach (PlayerManager.UnlockableType t in weapons) Spawn("Store/WeaponItem", t.ToString()).GetComponent<StoreItem>().item = t;
 		foreach (PlayerManager.UnlockableType t in powerups) Spawn("Store/PowerupItem", t.ToString()).GetComponent<StoreItem>().item = t;

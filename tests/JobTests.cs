@@ -436,18 +436,39 @@ public class JobTests
 
 	[Fact]
 	public void StoreScreen() {
-		Run.Start("Store", s => { PlayerPrefs.SetInt("Flail_Power", 2); PlayerManager.SetTokenAmount(Token.Bomb, 2); });
+		Run.Start("Store", s => { PlayerManager.PlayerMoney = 800; PlayerManager.SetTokenAmount(Token.Bomb, 2); });
+		const string store = "Store/Camera/Anchor/Panel/";
 		Assert.NotNull(GameObject.Find("BaseBallBat/ItemPower")); // unlocked from the start
-		Assert.Null(GameObject.Find("Flail/AddImage"));
-		Assert.NotNull(GameObject.Find("Flail/UpgradeRateButton"));
-		Assert.NotNull(GameObject.Find("ShrinkRay/AddImage"));
-		Assert.Null(GameObject.Find("ShrinkRay/UpgradeRateButton"));
-		Assert.NotNull(GameObject.Find("Shield/AddImage"));
+		Assert.Equal("1000", Run.Label("BaseBallBat/UpgradePowerButton/PowerPrice"));
+		Assert.NotNull(GameObject.Find("Flail/AddImage"));
+		Assert.Null(GameObject.Find("Flail/UpgradeRateButton"));
+		Assert.NotNull(GameObject.Find("Boost/AddImage"));
 		Assert.Equal("2", Run.Label("Bomb/TokenAmount"));
-		Assert.Equal("0", Run.Label("Revive/TokenAmount"));
-		GameObject.Find("Bomb").GetComponent<StoreItem>().AddToken();
+		Assert.Equal("800", Run.Label(store + "CurrentMoney"));
+		Run.Click("Flail/UpgradePowerButton");
+		Assert.Equal("300", Run.Label(store + "CurrentMoney"));
+		Assert.Null(GameObject.Find("Flail/AddImage"));
+		Assert.Equal("400", Run.Label("Flail/UpgradeRateButton/RatePrice"));
+		Run.Click("Bomb/UpgradePowerButton");
 		Assert.Equal("3", Run.Label("Bomb/TokenAmount"));
 		Assert.Equal(3, PlayerManager.GetTokenAmount(Token.Bomb));
+		Run.Click("Flail/UpgradeRateButton"); // 400 with 50 left
+		Assert.Equal(50, PlayerManager.PlayerMoney);
+		Assert.Equal(0, PlayerPrefs.GetInt("Flail_Rate", 0));
+		Run.Click(store + "MoreCoinsButton");
+		Run.Seconds(Run.Frame);
+		Run.Click("CoinStore(Clone)/Camera/AnchorCenter/Panel/LikeFBButton");
+		Run.Click("CoinStore(Clone)/Camera/AnchorCenter/Panel/ExitButton");
+		Run.Seconds(Run.Frame);
+		Assert.Equal("300", Run.Label(store + "CurrentMoney"));
+		Run.Seconds(1);
+		Run.Click(store + "ExitButton");
+		Run.Seconds(1.1f);
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Application.LoadLevel("Game"); // the next run
+		Run.Seconds(1);
+		Run.Press(KeyCode.S);
+		Assert.Equal("button_switchweapon_flail", Sprite(Hud + "BottomLeft/Panel/WeaponButton/Icon"));
 	}
 
 	[Fact]
