@@ -65,9 +65,12 @@ public static class Program
 	static void Apply(string[] e, List<KeyCode> release) {
 		string verb = e[1];
 		Console.WriteLine("> " + string.Join(" ", e));
-		if (verb == "down" || verb == "press") Input.SetKey(Key(e[2]), true);
-		if (verb == "up") Input.SetKey(Key(e[2]), false);
-		if (verb == "press") release.Add(Key(e[2]));
+		if (verb == "down" || verb == "up" || verb == "press") {
+			KeyCode key;
+			if (!Enum.TryParse(e[2], out key)) { Console.WriteLine("No key " + e[2]); return; }
+			Input.SetKey(key, verb != "up");
+			if (verb == "press") release.Add(key);
+		}
 		if (verb == "tilt") {
 			string[] v = e[2].Split(',');
 			Input.acceleration = new Vector3(F(v[0]), F(v[1]), F(v[2]));
@@ -83,7 +86,6 @@ public static class Program
 		}
 	}
 
-	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name); }
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 	static string Label(string path) {

@@ -17,6 +17,7 @@ public class GameManager : MonoBehaviour {
 	public int enemiesKilled;
 	public bool paused;
 	public bool cinematic;
+	float timeScaleBeforePause = 1f;
 	
 	private Vector3 lastPlayerPosition;
 	private bool runStarted;
@@ -58,14 +59,15 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Toggles the paused flag and stops or restarts game time.
+	/// Toggles the paused flag and stops game time, or restarts it at the scale it had before the pause.
 	/// </summary>
 	public static void Pause(PauseState state) {
 		instance.paused = !instance.paused;
 		if (instance.paused) {
+			instance.timeScaleBeforePause = Time.timeScale;
 			Time.timeScale = 0f;
 		} else {
-			Time.timeScale = 1f;
+			Time.timeScale = instance.timeScaleBeforePause;
 		}
 	}
 	

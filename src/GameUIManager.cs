@@ -405,8 +405,9 @@ public class GameUIManager : MonoBehaviour {
 				break;
 			
 			case UIElement.Quit:
-				// Restores normal time before leaving, since pausing may have changed timeScale.
+				// Restores normal time and sound before leaving, since pausing changed both.
 				Time.timeScale = 1;
+				TogglePause(false);
 				Loader.instance.TransferToScene("MainMenu");
 				break;
 			

@@ -25,6 +25,10 @@ public class GlobalObject : MonoBehaviour {
 		
 		instance = this;
 		DontDestroyOnLoad(this.gameObject);
+		
+		// The saved options apply from the start, as the options menu applies them.
+		AudioListener.volume = Tools.GetBool("Sound", true) ? 1f : 0f;
+		audio.volume = PlayerPrefs.GetFloat("Music", 1f);
 	}
 	
 	/// <summary>

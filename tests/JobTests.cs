@@ -194,6 +194,7 @@ public class JobTests
 		bool wasOn = false, wasOff = false;
 		for (int i = 0; i < 100; i++) { Run.Seconds(Run.Frame); wasOn |= passive.enabled; wasOff |= !passive.enabled; }
 		Assert.True(wasOn && wasOff);
+		while (!passive.enabled) Run.Seconds(Run.Frame); // the arm hurts in its active phase
 		float health = Player.life.health;
 		Player.transform.position = arm.transform.position;
 		Run.Seconds(0.1f);

@@ -351,6 +351,52 @@ public class HealthRules
 	}
 }
 
+public class HazardRules
+{
+	[Fact]
+	public void Hazard_HurtsInItsActivePhase_NotInItsPassivePhase() {
+		Run.Start("Game");
+		StatManager.spawnEnemyRate = 1e6f;
+		GameObject coil = (GameObject)Object.Instantiate(Resources.Load("Obstacles/obstacle_teslacoil"));
+		Collider passive = coil.transform.Find("COLLISION_PASSIVE").collider;
+		HealthController life = RuleHelp.Player.life;
+		// The coil rides with the player while the phase is the one sought, and stays far off otherwise.
+		Func<bool, bool> ride = (bool active) => {
+			for (int i = 0; i < 100; i++) {
+				bool sought = passive.enabled == active;
+				coil.transform.position = sought ? RuleHelp.Player.transform.position : new Vector3(0, 9000, 0);
+				Run.Seconds(Run.Frame);
+				if (sought && life.health < 100f) return true;
+			}
+			return false;
+		};
+		Assert.False(ride(false));
+		Assert.True(ride(true));
+		Assert.Equal(20f, life.health);
+	}
+}
+
+public class PauseRules
+{
+	[Fact]
+	public void SavedOptions_ApplyAtTheStart() {
+		Run.Start("Game", s => { Tools.SetBool("Sound", false); PlayerPrefs.SetFloat("Music", 0.4f); });
+		Assert.Equal(0f, AudioListener.volume);
+		Assert.Equal(0.4f, GlobalObject.instance.audio.volume, 3);
+	}
+
+	[Fact]
+	public void PauseDuringAHeadStart_ResumesAtDoubleSpeed() {
+		Run.Start("Game", s => PlayerManager.SetTokenAmount(PlayerManager.UnlockableType.HeadStart, 1));
+		Run.Seconds(1f);
+		RuleHelp.Player.pm.ActivateTokenBasedPowerup(PlayerManager.UnlockableType.HeadStart);
+		Run.Click("HUD/Camera/TopRight/Panel/PauseButton");
+		Assert.Equal(0f, Time.timeScale);
+		Run.Click("HUD/Camera/Middle/PausePanel/ResumeButton");
+		Assert.Equal(2f, Time.timeScale);
+	}
+}
+
 public class CooldownRules
 {
 	[Fact]
