@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -231,7 +232,8 @@ public class JobTests
 		Assert.NotNull(Player.transform.Find("model/bike/powerup_shield(Clone)"));
 		Run.Seconds(6.2f);
 		Beside(Riders().Single(), 3, 1);
-		Assert.Equal(100f, Player.life.health); // the rider's bat hit the shield
+		Assert.Equal(60f, ((BasePowerup)typeof(PowerupManager).GetField("Shield", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).stat1); // the rider's bat hit the shield
+		Assert.Equal(100f, Player.life.health);
 		Run.Seconds(2.5f);
 		Assert.NotNull(Player.transform.Find("model/bike/powerup_shield(Clone)"));
 		Run.Seconds(0.5f);

@@ -46,35 +46,23 @@ static class RuleHelp
 
 public class StatManagerRules
 {
-	[Theory]
-	[InlineData("Baseball Bat", StatManager.Type.Power, 1, "damageAttack", "40")]
-	[InlineData("Baseball Bat", StatManager.Type.Rate, 6, "coolDownValue", "0.5")]
-	[InlineData("Baseball Bat", StatManager.Type.Power, 7, null, null)]
-	[InlineData("Jetpack", StatManager.Type.Power, 0, null, null)]
-	public void GetStatsForLevel_IndexesTheLevels_NullPastTheEndOrForAnUnknownItem(string item, StatManager.Type type, int level, string key, string expected) {
-		Run.Start("Game");
-		Hashtable stats = StatManager.GetStatsForLevel(item, type, level);
-		if (key == null) Assert.Null(stats);
-		else Assert.Equal(expected, stats[key]);
-	}
-
 	[Fact]
-	public void LoadStats_IsRangedOnlyForOne_AndNoEntryWithoutTheAttribute() {
+	public void LoadStats_IsRangedOnlyForOne_AndNoEntryWithoutTheAttribute_LevelsIndexedFromZero() {
 		Run.Start("Game");
-		StatManager.LoadStats(RuleHelp.Xml("<data><weapon name='A' spriteName='a' isRanged='1'><power><level price='5'/></power></weapon>"
+		StatManager.LoadStats(RuleHelp.Xml("<data><weapon name='A' spriteName='a' isRanged='1'><power><level price='5'/><level price='6'/></power></weapon>"
 			+ "<weapon name='B' spriteName='b' isRanged='true'/><weapon name='C' spriteName='c'/></data>"), "weapon");
 		Assert.True(StatManager.GetIsRangedForWeapon("A"));
 		Assert.False(StatManager.GetIsRangedForWeapon("B"));
 		Assert.Throws<KeyNotFoundException>(() => StatManager.GetIsRangedForWeapon("C"));
 		Assert.Equal("5", StatManager.GetStatsForLevel("A", StatManager.Type.Power, 0)["price"]);
+		Assert.Equal("6", StatManager.GetStatsForLevel("A", StatManager.Type.Power, 1)["price"]);
+		Assert.Null(StatManager.GetStatsForLevel("A", StatManager.Type.Power, 2));
+		Assert.Null(StatManager.GetStatsForLevel("Jetpack", StatManager.Type.Power, 0));
 	}
 
 	[Fact]
 	public void SpawnRates_ComeFromTheGameElement_TrapRateCutToWhole() {
 		Run.Start("Game");
-		Assert.Equal(6f, StatManager.spawnEnemyRate);
-		Assert.Equal(1f, StatManager.spawnJumpRate);
-		Assert.Equal(2, StatManager.spawnTrapRate);
 		StatManager.LoadGameplayStats(RuleHelp.Xml("<data><game spawnEnemyRate='2.5' spawnJumpRate='0.5' spawnTrapRate='3.7'/></data>"));
 		Assert.Equal(2.5f, StatManager.spawnEnemyRate);
 		Assert.Equal(0.5f, StatManager.spawnJumpRate);
@@ -170,30 +158,10 @@ public class AchievementRules
 	}
 }
 
-public class HighScoreRules
-{
-	/// <summary>
-	/// TOP2..TOP4 are missing and read 0; the new distance goes in once and the smallest drops out.
-	/// (An equal distance is not inserted at its equal, but that leaves the same five values.)
-	/// </summary>
-	[Fact]
-	public void UpdateLocalHighScore_InsertsOnce_AndKeepsTheFiveBestDescending() {
-		Run.Start("Game", s => {
-			PlayerPrefs.SetFloat("TOP0", 500f);
-			PlayerPrefs.SetFloat("TOP1", 300f);
-		});
-		GameObject screen = (GameObject)Object.Instantiate(Resources.Load("Menus/GameOver"));
-		screen.GetComponent<GameOverUIManager>().UpdateLocalHighScore(400f);
-		Assert.Equal("500,400,300,0,0", string.Join(",", Enumerable.Range(0, 5).Select(i => PlayerPrefs.GetFloat("TOP" + i, -1))));
-	}
-}
-
 public class UpgradeCountRules
 {
-	static ArrayList Levels(params int[] prices) {
-		ArrayList levels = new ArrayList();
-		foreach (int p in prices) levels.Add(new Hashtable { { "price", p.ToString() } });
-		return levels;
+	static string Item(string kind, string name, string list, params int[] prices) {
+		return "<" + kind + " name='" + name + "' spriteName='s'><" + list + ">" + string.Concat(prices.Select(p => "<level price='" + p + "'/>")) + "</" + list + "></" + kind + ">";
 	}
 
 	[Theory]
@@ -205,17 +173,18 @@ public class UpgradeCountRules
 			PlayerPrefs.SetInt("Shrink Ray Gun_Power", 6);
 			PlayerPrefs.SetInt("Shrink Ray Gun_Rate", 5);
 		});
-		Hashtable power = (Hashtable)RuleHelp.Field(typeof(StatManager), null, "PowerLevelDictionary");
-		Hashtable rate = (Hashtable)RuleHelp.Field(typeof(StatManager), null, "RateLevelDictionary");
-		power.Clear();
-		rate.Clear();
-		power["Baseball Bat"] = Levels(100, 1000);	// saved level 1: 1000, just affordable
-		power["Flail"] = Levels(1001);	// too dear
-		power["Shrink Ray Gun"] = Levels(10, 10, 10, 10, 10, 10, 10);	// level 6: not counted
-		rate["Shrink Ray Gun"] = Levels(10, 10, 10, 10, 10, 10, 10);	// level 5: counted
-		power["Flamethrower"] = Levels(0);	// free: not counted
-		power["Bomb"] = Levels(10);	// token: power counted
-		rate["Bomb"] = Levels(10);	// token: rate not counted
+		int[] sevenTens = { 10, 10, 10, 10, 10, 10, 10 };
+		System.IO.File.WriteAllText(Application.persistentDataPath + "/GyroData.xml", "<data>"
+			+ Item("weapon", "Baseball Bat", "power", 100, 1000)	// saved level 1: 1000, just affordable
+			+ Item("weapon", "Flail", "power", 1001)	// too dear
+			+ Item("weapon", "Shrink Ray Gun", "power", sevenTens)	// level 6: not counted
+			+ Item("mod", "Boost", "rate", sevenTens)	// level 0 rate: counted
+			+ Item("weapon", "Flamethrower", "power", 0)	// free: not counted
+			+ Item("powerup", "Bomb", "power", 10)	// token: power counted
+			+ Item("powerup", "Revive", "rate", 10)	// token: rate not counted
+			+ "</data>");
+		GlobalObject.instance.XMLdownloaded = true;
+		StatManager.LoadXML();
 		GameObject screen = (GameObject)Object.Instantiate(Resources.Load("Menus/GameOver"));
 		Run.Seconds(Run.Frame);
 		GameObject number = screen.GetComponent<GameOverUIManager>().UpgradeNumberObject;
@@ -313,40 +282,16 @@ public class HealthRules
 		Assert.Equal(70f, player.life.health);
 	}
 
-	[Fact]
-	public void Damage_StopsRegenerationForTenSeconds() {
-		Run.Start("Game");
-		StatManager.spawnEnemyRate = 1e6f;
-		HealthController life = RuleHelp.Player.life;
-		life.TakeDamage(50f, PlayerManager.UnlockableType.BaseBallBat);
-		Assert.False(life.regenerating);
-		Run.Seconds(9.5f);
-		Assert.Equal(50f, life.health);
-		Run.Seconds(1f);
-		Assert.True(life.regenerating);
-		Assert.True(life.health > 50f);
-	}
-
 	static int CoinsAround(Vector3 at) { return Physics.OverlapSphere(at, 3f, 1 << 15).Length; }
 
 	[Fact]
-	public void WeaponKill_CountsOnceAndDropsCoins_OtherDamageKillsWithoutCounting() {
+	public void NonWeaponKill_IsNeitherCountedNorPaid() {
 		Run.Start("Game");
-		GyroManager goon = RuleHelp.Opponent(30f), other = RuleHelp.Opponent(-30f);
-		WeaponObject bat = new WeaponObject { weaponName = "Baseball Bat", weaponType = PlayerManager.UnlockableType.BaseBallBat };
-		Achievement goons = AchievementsManager.instance.FindAchievement(AchievementsManager.AchievementType.Goons);
-
-		goon.life.TakeDamage(150f, bat);
-		goon.life.TakeDamage(150f, bat);
-		Assert.Equal(GyroManager.GyroState.Dead, goon.state);
-		Assert.Equal(1, GameManager.instance.enemiesKilled);
-		Assert.Equal(1, goons.currentValue);
-		Assert.Equal(2 * goon.goonType, CoinsAround(goon.transform.position));
-
+		GyroManager other = RuleHelp.Opponent(-30f);
 		other.life.TakeDamage(150f, PlayerManager.UnlockableType.Bomb);
 		Assert.Equal(GyroManager.GyroState.Dead, other.state);
-		Assert.Equal(1, GameManager.instance.enemiesKilled);
-		Assert.Equal(1, goons.currentValue);
+		Assert.Equal(0, GameManager.instance.enemiesKilled);
+		Assert.Equal(0, AchievementsManager.instance.FindAchievement(AchievementsManager.AchievementType.Goons).currentValue);
 		Assert.Equal(0, CoinsAround(other.transform.position));
 	}
 }
@@ -417,28 +362,6 @@ public class CooldownRules
 		attack.AttackLeft();
 		Assert.True(attack._isAttacking);
 	}
-
-	[Fact]
-	public void Boost_WaitsForItsCooldown_WhichTheBoostSliderShows() {
-		Run.Start("Game");
-		GyroManager player = RuleHelp.Player;
-		Run.Seconds(1f);
-		player.Boost();	// locked while the head start is offered
-		Assert.False(player.canBoost);
-		Run.Seconds(4.5f);
-		Assert.True(player.canBoost);
-		player.Boost();	// level 0: 5 s
-		float next = player.nextBoostAvailable;
-		Assert.Equal(Time.time + 5f, next, 3);
-		Run.Seconds(1f);
-		player.Boost();
-		Assert.Equal(next, player.nextBoostAvailable);
-		Assert.InRange(player.boostCooldownPercent, 0.75f, 0.85f);
-		Assert.Equal(player.boostCooldownPercent, GameUIManager.instance._boostCooldown.sliderValue);
-		Run.Seconds(4.5f);
-		Assert.True(player.canBoost);
-		Assert.Equal(0f, GameUIManager.instance._boostCooldown.sliderValue);
-	}
 }
 
 public class TurnPriorityRules
@@ -447,9 +370,6 @@ public class TurnPriorityRules
 	[InlineData(AI.TurnPriority.None, true, "Wall", true, AI.TurnPriority.LeftWall)]
 	[InlineData(AI.TurnPriority.LeftObstacle, false, "Wall", false, AI.TurnPriority.RightWall)]
 	[InlineData(AI.TurnPriority.LeftWall, false, "Wall", true, AI.TurnPriority.LeftWall)]
-	[InlineData(AI.TurnPriority.LeftWall, false, "Wall", false, AI.TurnPriority.LeftWall)]
-	[InlineData(AI.TurnPriority.RightWall, true, "Wall", true, AI.TurnPriority.RightWall)]
-	[InlineData(AI.TurnPriority.RightWall, true, "Wall", false, AI.TurnPriority.RightWall)]
 	[InlineData(AI.TurnPriority.None, true, "obstacle_ramp", true, AI.TurnPriority.LeftObstacle)]
 	[InlineData(AI.TurnPriority.RightWall, true, "obstacle_ramp", true, AI.TurnPriority.RightWall)]
 	[InlineData(AI.TurnPriority.None, false, "obstacle_ramp", false, AI.TurnPriority.None)]

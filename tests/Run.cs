@@ -6,7 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Starts a scene as play does: a fresh engine, a new saved-settings folder, the registered scenes, then frames.
+/// Starts a scene as play does: a fresh engine, an emptied saved-settings folder, the registered scenes, then frames.
 /// </summary>
 public static class Run
 {
@@ -14,7 +14,9 @@ public static class Run
 
 	public static void Start(string scene, Action<string> prepare = null) {
 		Engine.Reset();
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "gyro-tests", Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = Path.Combine(AppContext.BaseDirectory, "Saved");
+		if (Directory.Exists(Application.persistentDataPath)) Directory.Delete(Application.persistentDataPath, true);
+		Directory.CreateDirectory(Application.persistentDataPath);
 		if (prepare != null) prepare(scene);
 		Scenes.Register();
 		Application.LoadLevel(scene);
