@@ -103,6 +103,14 @@ public class JobTests
 		heading = Player.transform.forward.x;
 		Run.Seconds(0.5f);
 		Assert.Equal(heading, Player.transform.forward.x, 3); // the held tilt is now level
+		float speed = Player.movement.curSpeed;
+		Input.SetKey(KeyCode.RightArrow, true); // a hard steer: round into the right wall and across to the left one
+		Run.Seconds(2);
+		Assert.Equal(GyroManager.GyroState.Riding, Player.state);
+		Assert.Equal(100f, Player.life.health);
+		Assert.True(Player.onGround && Player.transform.position.x < 15f); // held on the road by the wall
+		Assert.True(Player.effects.leftSpark.isPlaying && !Player.effects.rightSpark.isPlaying); // scraping it
+		Assert.True(Player.movement.curSpeed < speed);
 	}
 
 	[Fact]

@@ -277,6 +277,17 @@ public static class Physics {
 		Vector3 old = t.position;
 		Vector3 p = old + v * dt;
 
+		// Wall contact: a solid mesh met across the ground stops the body's collider at it; the velocity into it goes.
+		Vector3 reach = rb.collider != null ? rb.collider.bounds.extents : Vector3.zero;
+		foreach (Collider c in cols) {
+			MeshCollider mc = c as MeshCollider;
+			RaycastHit h;
+			if (mc == null || mc.isTrigger || Geo.Under(mc.transform, t)
+				|| !mc.Cast(old, new Vector3(v.x, 0, v.z).normalized, float.PositiveInfinity, out h)) continue;
+			float gap = Vector3.Dot(p - h.point, h.normal) - Vector3.Dot(reach, Geo.Abs(h.normal)) - Skin;
+			if (gap < 0) { p -= gap * h.normal; v -= Vector3.Dot(v, h.normal) * h.normal; }
+		}
+
 		// Ground contact: the nearest solid mesh straight below keeps the body from sinking.
 		Vector3 from = new Vector3(p.x, Mathf.Max(old.y, p.y) + 1, p.z);
 		RaycastHit ground = default(RaycastHit);
