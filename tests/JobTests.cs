@@ -325,7 +325,7 @@ public class JobTests
 		Run.Seconds(1.5f);
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.True(GameManager.instance.distance < 100f);
-		Assert.Equal(2, PlayerPrefs.GetInt("RunAttempts")); // a new run
+		Assert.Equal(2, PlayerPrefs.GetInt("RunAttempts", 0)); // a new run
 	}
 
 	[Fact]
@@ -350,7 +350,7 @@ public class JobTests
 		Assert.Equal("0", Run.Label(GameOver + "MostKills"));
 		Assert.Equal("90,000 m", Run.Label(GameOver + "Achievements/Record1/Label"));
 		Assert.Equal(distance, Run.Label(GameOver + "Achievements/Record2/Label"));
-		Assert.Equal(GameManager.instance.distance, PlayerPrefs.GetFloat("TOP1"));
+		Assert.Equal(GameManager.instance.distance, PlayerPrefs.GetFloat("TOP1", 0));
 		Assert.Equal("7", Run.Label(GameOver + "UpgradeNumber/Number")); // the 400 rates and the 250 tokens
 		Assert.NotNull(GameObject.Find(GameOver + "StoreAlert"));
 		string opened = Printed(() => { Run.Click(GameOver + "TwitterButton"); Run.Click(GameOver + "WebpageButton"); Run.Seconds(0.3f); });
@@ -395,7 +395,7 @@ public class JobTests
 		Run.Seconds(Run.Frame);
 		Run.Click(Opts + "SoundButton");
 		Assert.Equal(0f, AudioListener.volume);
-		Assert.Equal(0, PlayerPrefs.GetInt("Sound"));
+		Assert.Equal(0, PlayerPrefs.GetInt("Sound", 1));
 		Assert.Equal("button_inactive_off", Sprite(Opts + "SoundButton/Background"));
 		GameObject.Find(Opts + "VolumeControl").SendMessage("OnDrag", new Vector2(-0.6f, 0));
 		Assert.Equal(0.4f, GlobalObject.instance.audio.volume, 3);
@@ -403,7 +403,7 @@ public class JobTests
 		Run.Click(Opts + "QuitButton");
 		Run.Seconds(Run.Frame);
 		Assert.Null(Object.FindObjectOfType<OptionsUIManager>());
-		Assert.Equal(0.4f, PlayerPrefs.GetFloat("Music"), 3);
+		Assert.Equal(0.4f, PlayerPrefs.GetFloat("Music", 1), 3);
 		Run.Click(PausePanel + "ResumeButton");
 		Assert.Equal(0f, AudioListener.volume); // still off
 	}

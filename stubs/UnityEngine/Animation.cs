@@ -150,10 +150,6 @@ public class Animation : Behaviour {
 		if (s != null) s.Halt();
 	}
 
-	public void Stop() {
-		foreach (AnimationState s in States()) s.Halt();
-	}
-
 	bool LayerBusy(int layer, AnimationState except) {
 		foreach (AnimationState o in States()) {
 			if (o != except && o.layer == layer && o.enabled) return true;

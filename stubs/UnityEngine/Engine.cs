@@ -442,7 +442,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None, Space, A, D, E, F, R, S, LeftArrow, RightArrow }
+	public enum KeyCode { Space, A, D, E, F, R, S, LeftArrow, RightArrow }
 
 	public static class Application
 	{
@@ -493,9 +493,7 @@ namespace UnityEngine
 		}
 		static void Set(string key, object value) { Values[key] = value; Save(); }
 
-		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }

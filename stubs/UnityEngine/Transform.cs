@@ -97,7 +97,6 @@ namespace UnityEngine
 			localRotation = localRotation * Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis);
 		}
 
-		public void LookAt(Transform target) { LookAt(target, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) {
 			rotation = Quaternion.LookRotation(target.position - position, worldUp);
 		}
