@@ -50,6 +50,9 @@ public class GlobalObject : MonoBehaviour {
 			computerEventsSet = true;
 			anim = OpponentManager.instance.opponentPrefab.GetComponentInChildren<Animation>();
 			controller = OpponentManager.instance.opponentPrefab.GetComponent<AnimationController>();
+			// No release ends a computer rider's ranged attack, so its held clips end it.
+			AddEvent(anim[controller.attackRangedLeftHeld].clip, "EndLeftRangedAttack", anim[controller.attackRangedLeftHeld].length);
+			AddEvent(anim[controller.attackRangedRightHeld].clip, "EndRightRangedAttack", anim[controller.attackRangedRightHeld].length);
 		}
 		
 		AddAttackEvents(anim, "Left", controller.attackMeleeLeft, controller.attackRangedLeftStart, controller.attackRangedLeftEnd);

@@ -141,4 +141,12 @@ public class GyroModelManager : BaseController {
 	private void StartRightAttack(){
 		gyroManager.attack.StartRightRangedAttack();
 	}
+	
+	private void EndLeftRangedAttack(){
+		gyroManager.attack.EndLeftRangedAttack();
+	}
+	
+	private void EndRightRangedAttack(){
+		gyroManager.attack.EndRightRangedAttack();
+	}
 }

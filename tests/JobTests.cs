@@ -178,11 +178,19 @@ public class JobTests
 		Assert.Equal((rider.goonType * 2).ToString(), Run.Label(Hud + "TopLeft/Panel/Coins")); // its dropped coins
 		Run.Seconds(3);
 		Assert.True(rider == null);
+		Run.Start("Game", s => UnityEngine.Random.seed = 5); // the first rider carries a flamethrower
+		Run.Seconds(6.1f);
+		rider = Riders().Single();
+		Beside(rider, 3, 1.6f);
+		Assert.Equal(60f, Player.life.health); // the flame lands as its held clip ends
+		Beside(rider, 3, 3);
+		Assert.Equal(20f, Player.life.health); // and again once its cooldown is over
 	}
 
 	[Fact]
 	public void ObstaclesAndHazards() {
 		Run.Start("Game", s => UnityEngine.Random.seed = 101); // a barrier arm comes after waypoint 2
+		OpponentManager.instance.enabled = false; // no riders to fight on the way
 		Run.Seconds(1);
 		Assert.NotEmpty(Live<Obstacle>());
 		Assert.All(Live<Obstacle>(), o => Assert.StartsWith("NODE_OBSTACLE", o.transform.parent.name));
@@ -454,10 +462,12 @@ public class JobTests
 	public void LookAndFeel() {
 		Run.Start("Game");
 		Color fog = RenderSettings.fogColor;
-		Run.Seconds(22);
-		Assert.Equal(60f, Player.life.health, 0); // a rider's bat hit
+		Run.Seconds(17);
+		Assert.Equal(60f, Player.life.health, 0); // a rider's flame hit
 		Assert.Equal("gyro_med", Player.modelManager.chrome.mainTexture.name);
 		Assert.NotEqual(fog, RenderSettings.fogColor);
+		OpponentManager.instance.ClearAllOpponents(); // and no more riders
+		OpponentManager.instance.enabled = false;
 		Run.Seconds(9);
 		Assert.Equal(60f, Player.life.health, 0); // no regeneration for ten seconds
 		Run.Seconds(2);
