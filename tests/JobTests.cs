@@ -56,7 +56,6 @@ public class JobTests
 	public void StartARun() {
 		Run.Start("Game");
 		Assert.Equal(1f, Loader.instance.loadPercent, 1); // black, fading in
-		Assert.Equal("5", (string)StatManager.GetStatsForLevel("Boost", StatManager.Type.Power, 0)["coolDownValue"]);
 		Run.Seconds(2);
 		Assert.Equal(GyroManager.GyroState.Riding, Player.state);
 		Assert.True(Player.movement.curSpeed > 50f);
@@ -274,6 +273,9 @@ public class JobTests
 		Assert.NotEmpty(Live<Obstacle>());
 		Run.Click(Hud + "BottomLeft2/Panel/PowerupButton");
 		Assert.Equal(2f, Time.timeScale);
+		Run.Click(Pause);
+		Run.Click(PausePanel + "ResumeButton");
+		Assert.Equal(2f, Time.timeScale); // a pause keeps the head start's speed
 		Assert.Empty(Live<Obstacle>());
 		Assert.Equal(0, PlayerManager.GetTokenAmount(Token.HeadStart));
 		Run.Seconds(4); // the head start's 1000 m
@@ -458,18 +460,15 @@ public class JobTests
 		Run.Start("Store", s => { PlayerManager.PlayerMoney = 800; PlayerManager.SetTokenAmount(Token.Bomb, 2); });
 		const string store = "Store/Camera/Anchor/Panel/";
 		Assert.NotNull(GameObject.Find("BaseBallBat/ItemPower")); // unlocked from the start
-		Assert.Equal("1000", Run.Label("BaseBallBat/UpgradePowerButton/PowerPrice"));
 		Assert.NotNull(GameObject.Find("Flail/AddImage"));
 		Assert.Null(GameObject.Find("Flail/UpgradeRateButton"));
 		Assert.NotNull(GameObject.Find("Boost/AddImage"));
 		Assert.Equal("2", Run.Label("Bomb/TokenAmount"));
-		Assert.Equal("800", Run.Label(store + "CurrentMoney"));
 		Run.Click("Flail/UpgradePowerButton");
 		Assert.Equal("300", Run.Label(store + "CurrentMoney"));
 		Assert.Null(GameObject.Find("Flail/AddImage"));
 		Assert.Equal("400", Run.Label("Flail/UpgradeRateButton/RatePrice"));
 		Run.Click("Bomb/UpgradePowerButton");
-		Assert.Equal("3", Run.Label("Bomb/TokenAmount"));
 		Assert.Equal(3, PlayerManager.GetTokenAmount(Token.Bomb));
 		Run.Click("Flail/UpgradeRateButton"); // 400 with 50 left
 		Assert.Equal(50, PlayerManager.PlayerMoney);

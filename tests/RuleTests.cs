@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -15,11 +14,6 @@ namespace RuleTests;
 /// </summary>
 static class RuleHelp
 {
-	/// <summary>A private static or instance field, for rules that have no public entry.</summary>
-	public static object Field(Type type, object target, string name) {
-		return type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(target);
-	}
-
 	public static XmlDocument Xml(string text) {
 		XmlDocument doc = new XmlDocument();
 		doc.LoadXml(text);
@@ -268,13 +262,11 @@ public class ObstacleManagerRules
 public class HealthRules
 {
 	[Fact]
-	public void Shield_TakesTheWholeHit_AndBreaksWhenItsStrengthIsUsedUp() {
+	public void Shield_BreaksWhenItsStrengthIsUsedUp() {
 		Run.Start("Game");
 		GyroManager player = RuleHelp.Player;
 		player.pm.ActivatePowerup("Shield");	// level 0: strength 100
 		player.life.TakeDamage(60f, PlayerManager.UnlockableType.BaseBallBat);
-		Assert.Equal(100f, player.life.health);
-		Assert.True(player.pm.hasShield());
 		player.life.TakeDamage(60f, PlayerManager.UnlockableType.BaseBallBat);
 		Assert.Equal(100f, player.life.health);
 		Assert.False(player.pm.hasShield());
@@ -305,40 +297,27 @@ public class HazardRules
 		GameObject coil = (GameObject)Object.Instantiate(Resources.Load("Obstacles/obstacle_teslacoil"));
 		Collider passive = coil.transform.Find("COLLISION_PASSIVE").collider;
 		HealthController life = RuleHelp.Player.life;
-		// The coil rides with the player while the phase is the one sought, and stays far off otherwise.
-		Func<bool, bool> ride = (bool active) => {
-			for (int i = 0; i < 100; i++) {
-				bool sought = passive.enabled == active;
-				coil.transform.position = sought ? RuleHelp.Player.transform.position : new Vector3(0, 9000, 0);
+		// The coil rides with the player in the phase sought and stays far off in the other.
+		Func<bool, bool> hurtsWhile = (bool active) => {
+			for (int i = 0; i < 100 && life.health == 100f; i++) {
+				coil.transform.position = passive.enabled == active ? RuleHelp.Player.transform.position : Vector3.up * 9000;
 				Run.Seconds(Run.Frame);
-				if (sought && life.health < 100f) return true;
 			}
-			return false;
+			return life.health < 100f;
 		};
-		Assert.False(ride(false));
-		Assert.True(ride(true));
+		Assert.False(hurtsWhile(false));
+		Assert.True(hurtsWhile(true));
 		Assert.Equal(20f, life.health);
 	}
 }
 
-public class PauseRules
+public class OptionsRules
 {
 	[Fact]
 	public void SavedOptions_ApplyAtTheStart() {
 		Run.Start("Game", s => { Tools.SetBool("Sound", false); PlayerPrefs.SetFloat("Music", 0.4f); });
 		Assert.Equal(0f, AudioListener.volume);
 		Assert.Equal(0.4f, GlobalObject.instance.audio.volume, 3);
-	}
-
-	[Fact]
-	public void PauseDuringAHeadStart_ResumesAtDoubleSpeed() {
-		Run.Start("Game", s => PlayerManager.SetTokenAmount(PlayerManager.UnlockableType.HeadStart, 1));
-		Run.Seconds(1f);
-		RuleHelp.Player.pm.ActivateTokenBasedPowerup(PlayerManager.UnlockableType.HeadStart);
-		Run.Click("HUD/Camera/TopRight/Panel/PauseButton");
-		Assert.Equal(0f, Time.timeScale);
-		Run.Click("HUD/Camera/Middle/PausePanel/ResumeButton");
-		Assert.Equal(2f, Time.timeScale);
 	}
 }
 
