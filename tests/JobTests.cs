@@ -115,7 +115,7 @@ public class JobTests
 
 	[Fact]
 	public void Boost() {
-		Run.Start("Game", s => PlayerPrefs.SetInt("Boost_Power", 3));
+		Run.Start("Game", () => PlayerPrefs.SetInt("Boost_Power", 3));
 		Camera view = CameraManager.instance.camera;
 		Run.Seconds(1);
 		Run.Press(KeyCode.Space); // locked while the head start is offered
@@ -137,7 +137,7 @@ public class JobTests
 
 	[Fact]
 	public void AttackAndSwap() {
-		Run.Start("Game", s => PlayerPrefs.SetInt("Shrink Ray Gun_Power", 1));
+		Run.Start("Game", () => PlayerPrefs.SetInt("Shrink Ray Gun_Power", 1));
 		Run.Seconds(6.5f);
 		GyroManager rider = Riders().Single();
 		Beside(rider, 3, 0.1f);
@@ -159,7 +159,7 @@ public class JobTests
 
 	[Fact]
 	public void ComputerRiders() {
-		Run.Start("Game", s => {
+		Run.Start("Game", () => {
 			UnityEngine.Random.seed = 4; // the first rider swings a bat
 			PlayerPrefs.SetInt("Baseball Bat_Power", 6);
 			PlayerPrefs.SetInt("Baseball Bat_Rate", 6);
@@ -186,7 +186,7 @@ public class JobTests
 		Assert.Equal((rider.goonType * 2).ToString(), Run.Label(Hud + "TopLeft/Panel/Coins")); // its dropped coins
 		Run.Seconds(3);
 		Assert.True(rider == null);
-		Run.Start("Game", s => UnityEngine.Random.seed = 5); // the first rider carries a flamethrower
+		Run.Start("Game", () => UnityEngine.Random.seed = 5); // the first rider carries a flamethrower
 		Run.Seconds(6.1f);
 		rider = Riders().Single();
 		Beside(rider, 3, 1.6f);
@@ -197,7 +197,7 @@ public class JobTests
 
 	[Fact]
 	public void ObstaclesAndHazards() {
-		Run.Start("Game", s => UnityEngine.Random.seed = 101); // a barrier arm comes after waypoint 2
+		Run.Start("Game", () => UnityEngine.Random.seed = 101); // a barrier arm comes after waypoint 2
 		OpponentManager.instance.enabled = false; // no riders to fight on the way
 		Run.Seconds(1);
 		Assert.NotEmpty(Live<Obstacle>());
@@ -222,7 +222,7 @@ public class JobTests
 
 	[Fact]
 	public void Coins() {
-		Run.Start("Game", s => { UnityEngine.Random.seed = 5; PlayerManager.PlayerMoney = 100; });
+		Run.Start("Game", () => { UnityEngine.Random.seed = 5; PlayerManager.PlayerMoney = 100; });
 		Run.Seconds(9);
 		Assert.Equal("3", Run.Label(Hud + "TopLeft/Panel/Coins")); // the column over a ramp
 		Run.Seconds(8);
@@ -232,7 +232,7 @@ public class JobTests
 
 	/// <summary>Starts a run with Shield and Magnet unlocked and moves the player onto the pickup on the second piece.</summary>
 	static void TakePickup(int seed) {
-		Run.Start("Game", s => { UnityEngine.Random.seed = seed; PlayerPrefs.SetInt("Shield_Power", 1); PlayerPrefs.SetInt("Magnet_Power", 1); });
+		Run.Start("Game", () => { UnityEngine.Random.seed = seed; PlayerPrefs.SetInt("Shield_Power", 1); PlayerPrefs.SetInt("Magnet_Power", 1); });
 		Run.Seconds(0.1f);
 		Transform pickup = Live<PowerupPickup>().Single().transform;
 		Assert.StartsWith("COINSET", pickup.parent.parent.name);
@@ -262,7 +262,7 @@ public class JobTests
 
 	[Fact]
 	public void TokenPowerups() {
-		Run.Start("Game", s => {
+		Run.Start("Game", () => {
 			PlayerManager.SetTokenAmount(Token.HeadStart, 1);
 			PlayerManager.SetTokenAmount(Token.Bomb, 1);
 			PlayerManager.SetTokenAmount(Token.Revive, 2);
@@ -340,7 +340,7 @@ public class JobTests
 
 	[Fact]
 	public void Death() {
-		Run.Start("Game", s => {
+		Run.Start("Game", () => {
 			PlayerManager.SetTokenAmount(Token.Revive, 1);
 			PlayerPrefs.SetInt("RunAttempts", 3); // this is the fourth
 			PlayerPrefs.SetFloat("TOP0", 90000);
@@ -373,7 +373,7 @@ public class JobTests
 
 	[Fact]
 	public void CoinStore() {
-		Run.Start("Game", s => PlayerManager.PlayerMoney = 100);
+		Run.Start("Game", () => PlayerManager.PlayerMoney = 100);
 		Player.transform.position += Player.transform.right * 25;
 		UntilDead();
 		Run.Seconds(3.1f);
@@ -441,7 +441,7 @@ public class JobTests
 
 	[Fact]
 	public void Achievements() {
-		Run.Start("Game", s => UnityEngine.Random.seed = 21); // a hoop and a ramp on the first piece
+		Run.Start("Game", () => UnityEngine.Random.seed = 21); // a hoop and a ramp on the first piece
 		Achievement jump = AchievementsManager.instance.FindAchievement(AchievementsManager.AchievementType.Jump);
 		Achievement tunnel = AchievementsManager.instance.FindAchievement(AchievementsManager.AchievementType.Tunnel);
 		jump.SetPreviousPlaythroughValues(0, 6 / 7f * 100); // 6 of the 7 jumps of level 1, as restored
@@ -457,7 +457,7 @@ public class JobTests
 
 	[Fact]
 	public void StoreScreen() {
-		Run.Start("Store", s => { PlayerManager.PlayerMoney = 800; PlayerManager.SetTokenAmount(Token.Bomb, 2); });
+		Run.Start("Store", () => { PlayerManager.PlayerMoney = 800; PlayerManager.SetTokenAmount(Token.Bomb, 2); });
 		const string store = "Store/Camera/Anchor/Panel/";
 		Assert.NotNull(GameObject.Find("BaseBallBat/ItemPower")); // unlocked from the start
 		Assert.NotNull(GameObject.Find("Flail/AddImage"));

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
@@ -162,7 +161,7 @@ public class UpgradeCountRules
 	[InlineData(1000, "3", true)]
 	[InlineData(0, "0", false)]
 	public void GameOver_CountsAffordableUpgrades_AndHidesTheBadgeAtNone(int money, string shown, bool badge) {
-		Run.Start("Game", s => {
+		Run.Start("Game", () => {
 			PlayerManager.PlayerMoney = money;
 			PlayerPrefs.SetInt("Shrink Ray Gun_Power", 6);
 			PlayerPrefs.SetInt("Shrink Ray Gun_Rate", 5);
@@ -315,7 +314,7 @@ public class OptionsRules
 {
 	[Fact]
 	public void SavedOptions_ApplyAtTheStart() {
-		Run.Start("Game", s => { Tools.SetBool("Sound", false); PlayerPrefs.SetFloat("Music", 0.4f); });
+		Run.Start("Game", () => { Tools.SetBool("Sound", false); PlayerPrefs.SetFloat("Music", 0.4f); });
 		Assert.Equal(0f, AudioListener.volume);
 		Assert.Equal(0.4f, GlobalObject.instance.audio.volume, 3);
 	}

@@ -12,12 +12,12 @@ public static class Run
 {
 	public const float Frame = 0.02f;
 
-	public static void Start(string scene, Action<string> prepare = null) {
+	public static void Start(string scene, Action prepare = null) {
 		Engine.Reset();
 		Application.persistentDataPath = Path.Combine(AppContext.BaseDirectory, "Saved");
 		if (Directory.Exists(Application.persistentDataPath)) Directory.Delete(Application.persistentDataPath, true);
 		Directory.CreateDirectory(Application.persistentDataPath);
-		if (prepare != null) prepare(scene);
+		if (prepare != null) prepare();
 		Scenes.Register();
 		Application.LoadLevel(scene);
 		Engine.Step(1, Frame);

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: legacy animation (clips with a length, per-object play states, clip events).
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 

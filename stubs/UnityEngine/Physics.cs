@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: physics (colliders, rigidbodies, sphere and ray queries, trigger messages).
-using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
