@@ -131,11 +131,12 @@ public class AI : InputController {
             // the steering eases in over a few frames instead of snapping.
             destinationAngle = Mathf.Lerp(destinationAngle, angle, GameManager.GetDelta() * 20);
             // When the rider is upside down its local left and right swap, so the steer direction
-            // is flipped.
+            // is flipped for the turn, not in the smoothed angle.
+            float steerAngle = destinationAngle;
             if (transform.up.y < 0) {
-                destinationAngle *= -1;
+                steerAngle *= -1;
             }
-            Turn(destinationAngle);
+            Turn(steerAngle);
             float lastDist = distToTarget;
             distToTarget = Vector3.Distance(trans.position, target.position);
             // A zero distance means the node was just picked; pretend it was one unit farther so
@@ -174,7 +175,7 @@ public class AI : InputController {
                 } else if (sensor == rightSensor.transform && priorityAction != TurnPriority.LeftWall) {
                     priorityAction = TurnPriority.RightWall;
                 }
-            } else if (col.tag == "Obstacle" && col.name.StartsWith("obstacle_ramp") && priorityAction == TurnPriority.None) {
+            } else if (col.tag == "Obstacle" && !col.name.StartsWith("obstacle_ramp") && priorityAction == TurnPriority.None) {
                 // Handling obstacles
                 if (sensor == leftSensor.transform) {
                     priorityAction = TurnPriority.LeftObstacle;

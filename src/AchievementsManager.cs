@@ -136,17 +136,16 @@ public class AchievementsManager : MonoBehaviour {
 			achievementCompleted = false;
 			foreach(GameCenterAchievement r in loadedAchievements)
 			{
-				// Matching is by prefix, so a name that begins another name, such as "Distance"
-				// and "DistanceLevel" or "Coin" and "CoinLevel", also matches the longer one's
-				// entries.
-				if(r.identifier.StartsWith(a.name))
+				// An identifier is the name followed by the level digits, so "Distance" does not
+				// match "DistanceLevel" entries.
+				if(r.identifier.StartsWith(a.name) && char.IsDigit(r.identifier, a.name.Length))
 				{
 					if(!r.completed){
 						Debug.Log("Incomplete achievement found: "+r.identifier);
 						achievementCompleted = false;
-						// The level is parsed after the last lowercase "l" in the identifier and
-						// reduced by one to a zero-based index.
-						int index = r.identifier.LastIndexOf("l");
+						// The level is parsed after the name and reduced by one to a zero-based
+						// index.
+						int index = a.name.Length - 1;
 						string ss = r.identifier.Substring(index+1);
 						int prevLevel = System.Convert.ToInt32(ss) - 1;
 

@@ -93,13 +93,15 @@ public class AnimationController : BaseController {
 
         // Higher layers win over lower ones on the bones they share: idle 0, shudder 2, boost 3,
         // attack alerts 5, attacks 7, wheel 8. For enemies the boost clip is the wheel turn clip,
-        // so line 264 sets it to layer 3 after line 262 set 8.
+        // which keeps its wheel layer and wrap.
         anim[idleAnimation].layer = 0;
         anim[wheelTurnAnimation].layer = 8;
         anim[shudderAnimation].layer = 2;
-        anim[boostAnimation].layer = 3;
-        // Boost holds its last frame until BoostOff stops it.
-        anim[boostAnimation].wrapMode = WrapMode.ClampForever;
+        if (gyroManager.isPlayer) {
+            anim[boostAnimation].layer = 3;
+            // Boost holds its last frame until BoostOff stops it.
+            anim[boostAnimation].wrapMode = WrapMode.ClampForever;
+        }
         // The alert clips are tested for existence first, since the indexer gives null for a clip
         // the model lacks.
         if (anim[attackIdleLeft])

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
+using System.Globalization;
 using System;
 
 public class AttackController : BaseController {
@@ -400,17 +401,17 @@ public class AttackController : BaseController {
         // If a stat table is missing the previous weapon's values stay in effect.
         Hashtable powerHash = StatManager.GetStatsForLevel(weapon.weaponName, StatManager.Type.Power, damageLevel);
         if (powerHash != null) {
-            distanceAttack = Convert.ToSingle(powerHash["distanceAttack"]);
-            radiusAttack = Convert.ToSingle(powerHash["radiusAttack"]);
-            damageAttack = Convert.ToSingle(powerHash["damageAttack"]);
+            distanceAttack = Convert.ToSingle(powerHash["distanceAttack"], CultureInfo.InvariantCulture);
+            radiusAttack = Convert.ToSingle(powerHash["radiusAttack"], CultureInfo.InvariantCulture);
+            damageAttack = Convert.ToSingle(powerHash["damageAttack"], CultureInfo.InvariantCulture);
         } else {
             Debug.Log("No Data for" + weapon.weaponName);
         }
 
         Hashtable rateHash = StatManager.GetStatsForLevel(weapon.weaponName, StatManager.Type.Rate, rateLevel);
         if (rateHash != null) {
-            weapon.coolDownValue = Convert.ToSingle(rateHash["coolDownValue"]);
-            weapon.animationSpeedModifier = Convert.ToSingle(rateHash["animationSpeedModifier"]);
+            weapon.coolDownValue = Convert.ToSingle(rateHash["coolDownValue"], CultureInfo.InvariantCulture);
+            weapon.animationSpeedModifier = Convert.ToSingle(rateHash["animationSpeedModifier"], CultureInfo.InvariantCulture);
         } else {
             Debug.Log("No Data for" + weapon.weaponName);
         }
@@ -453,7 +454,6 @@ public class AttackController : BaseController {
         // about 0.99, type 4 about 0.25; the 0.01 keeps the divisor above zero.
         if (!gyroManager.isPlayer && !_playedAlertSound) {
             _playedAlertSound = true;
-            Instantiate(Resources.Load("Sounds/EnemySpawn"));
             AudioSource sound = ((GameObject)Instantiate(Resources.Load("Sounds/EnemySpawn"), transform.position, Quaternion.identity)).audio;
             sound.pitch = 1 / ((float)gyroManager.goonType + 0.01f);
         }
@@ -587,7 +587,7 @@ public class AttackController : BaseController {
         AttackHandler();
 
         for (int i = 0; i < cooldownTimes.Count; i++) {
-            if (cooldownTimes[i] == 0) continue;
+            if (!onCooldown[i]) continue;
 
             cooldownTimes[i] -= GameManager.GetDelta();
 

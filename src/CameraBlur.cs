@@ -105,4 +105,8 @@ public class CameraBlur : MonoBehaviour {
 	public void ResumeBlur() {
 		SetCameraBlur(currentBlur);
 	}
+
+	void OnDestroy() {
+		renderTexture.Release();
+	}
 }

@@ -485,9 +485,8 @@ public class Chunk : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Entry i holds the averaged vertex normal and the centroid of triangle i. The loop runs over
-	/// the vertex count, and the guard stops at the last whole triangle. Example: 6 vertices and 2
-	/// triangles (6 indices) fill entries 0 and 1, while entries 2 to 5 stay zero vectors.
+	/// Entry i holds the averaged vertex normal and the centroid of triangle i, one entry for each
+	/// whole triangle. Example: 4 shared vertices and 2 triangles (6 indices) fill entries 0 and 1.
 	/// </summary>
 	public void CalculateNormalsForRoad() {
 		MeshCollider meshCollider = (MeshCollider)roadCollision.collider;
@@ -496,9 +495,9 @@ public class Chunk : MonoBehaviour {
 		Vector3[] normals = sharedMesh.normals;
 		int[] triangles = sharedMesh.triangles;
 		Vector3[] vertices = sharedMesh.vertices;
-		cachedNormals = new Vector3[normals.Length];
-		cachedPos = new Vector3[normals.Length];
-		for (int i = 0; i < normals.Length; i++) {
+		cachedNormals = new Vector3[triangles.Length / 3];
+		cachedPos = new Vector3[triangles.Length / 3];
+		for (int i = 0; i < cachedNormals.Length; i++) {
 			if (i * 3 + 2 <= triangles.Length - 1) {
 				Vector3 normalA = normals[triangles[i * 3]];
 				Vector3 normalB = normals[triangles[i * 3 + 1]];
@@ -515,8 +514,7 @@ public class Chunk : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The index is a triangle index. Any index at or beyond the cache length yields world up, and
-	/// entries the loop never filled return a zero vector.
+	/// The index is a triangle index. Any index at or beyond the cache length yields world up.
 	/// </summary>
 	public Vector3 GetNormalFromTriangleIndex(int index) {
 		if (index >= cachedNormals.Length) {

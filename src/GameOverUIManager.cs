@@ -76,8 +76,9 @@ public class GameOverUIManager : GameUIManager {
 		if(attempts == 1 || attempts % 4 != 0 || attempts >= 100) {
 			_moreAlert.gameObject.SetActiveRecursively(false);
 		}else{
-			_moreAlert.collider.bounds.center.Set(_moreAlert.transform.position.x * -1, _moreAlert.collider.bounds.center.y, -15);
-			_moreAlert.collider.bounds.size.Set(Screen.width, Screen.height, 0);
+			BoxCollider alertBox = (BoxCollider)_moreAlert.collider;
+			alertBox.center = new Vector3(_moreAlert.transform.position.x * -1, alertBox.center.y, -15);
+			alertBox.size = new Vector3(Screen.width, Screen.height, 0);
 		}
 		
 		// This Start does not call base.Start, so the in-run HUD lookups and event subscriptions

@@ -138,6 +138,7 @@ public class GameUIManager : MonoBehaviour {
 		string spriteName = "icon_waypoint" + currentWaypoint;
 		_waypointPopupSprite.spriteName = spriteName;
 		waypointFadeDir = 1.0f;
+		StopCoroutine("WaypointFlagOff");
 		StartCoroutine("WaypointFlagOff", waypointPopupDuration);
 	}
 	
@@ -214,14 +215,15 @@ public class GameUIManager : MonoBehaviour {
 	
 	IEnumerator HidePowerupButtonAfterSeconds(float seconds) {
 		yield return new WaitForSeconds(seconds);
-		HidePowerupButton();
+		// A bomb button that took its place stays.
+		if(_currentPowerupButtonType == PlayerManager.UnlockableType.HeadStart) {
+			HidePowerupButton();
+		}
 		
 		// When the HeadStart offer times out, boosting is enabled and the next boost is available
 		// at once.
-		if(_currentPowerupButtonType == PlayerManager.UnlockableType.HeadStart) {
-			GameManager.instance.player.canBoost = true;
-			GameManager.instance.player.nextBoostAvailable = Time.time;
-		}
+		GameManager.instance.player.canBoost = true;
+		GameManager.instance.player.nextBoostAvailable = Time.time;
 		
 	}
 	

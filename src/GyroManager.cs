@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -439,8 +440,8 @@ public class GyroManager : MonoBehaviour {
 	{
 		headStartOccuring = false;
 		Time.timeScale = 1f;
-		GetComponent<KeyboardControls>().enabled = true;
-		GetComponent<MobileControls>().enabled = true;
+		GetComponent<KeyboardControls>().enabled = currentInput != InputControls.Mobile;
+		GetComponent<MobileControls>().enabled = currentInput != InputControls.Keyboard;
 		ai.enabled = false;
 		nextBoostAvailable = Time.time;
 		movement.BoostOff();
@@ -467,9 +468,9 @@ public class GyroManager : MonoBehaviour {
 		float boostAmount = 3f;
 		Hashtable boostHash = StatManager.GetStatsForLevel("Boost",StatManager.Type.Power,boostLevel);
 		if (boostHash!=null){
-			boostDuration = Convert.ToSingle( boostHash["duration"] );
-			boostAmount = Convert.ToSingle( boostHash["stat1"] );
-			boostCD = Convert.ToSingle( boostHash["coolDownValue"] );
+			boostDuration = Convert.ToSingle( boostHash["duration"], CultureInfo.InvariantCulture );
+			boostAmount = Convert.ToSingle( boostHash["stat1"], CultureInfo.InvariantCulture );
+			boostCD = Convert.ToSingle( boostHash["coolDownValue"], CultureInfo.InvariantCulture );
 			nextBoostAvailable = Time.time+boostCD;
 			canBoost = false;
 		}

@@ -71,9 +71,8 @@ public class Hazard : Obstacle
 			fireMat = (Material) Resources.Load("Obstacles/Materials/GasLeakFlame");
 			
 			defaultColor = gasLeakSpillage.startColor;
-			// These are byte-scale values passed to the float Color constructor, so channels above
-			// 1 are used as given rather than scaled to 0..1.
-			fireColor = new Color(226, 199, 0, 1);
+			// Byte-scale values scaled to the float Color's 0..1.
+			fireColor = new Color(226 / 255f, 199 / 255f, 0, 1);
 		}else if(type == HazardType.TeslaCoil){
 			passiveTime = 0.5f;
 			activeTime = 0.5f;

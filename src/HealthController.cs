@@ -83,6 +83,7 @@ public class HealthController : BaseController {
 		// Each hit shrinks the scale a step toward zero; below 0.35 the shrink is lethal.
 		transform.localScale = Vector3.Lerp( transform.localScale, Vector3.zero, GameManager.GetDelta());
 		if (transform.localScale.x<0.35f){
+			lastDamageFromPlayer = true;
 			TakeDamage(10000, PlayerManager.UnlockableType.ShrinkRay);
 		}
 	}
@@ -97,7 +98,7 @@ public class HealthController : BaseController {
 		
 		health -= amount;
 		
-		if (health<0){
+		if (health<=0){
 			health = 0;
 			// Rewards only for non-player kills from weapons and only before death, so repeated
 			// lethal hits pay once.

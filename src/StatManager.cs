@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Static stat tables are filled from XML, and calls made before Awake see null tables.
@@ -143,11 +144,11 @@ public class StatManager : MonoBehaviour {
 		for (int i = 0; i < gameStatsList.Count; i++) {
 			XmlNode gameStatsNode = gameStatsList[i];
 			
-			// float.Parse depends on the current culture, and a missing attribute throws; when
-			// there are several game nodes, the last one wins.
-			spawnEnemyRate = float.Parse(gameStatsNode.Attributes["spawnEnemyRate"].Value);
-			spawnJumpRate = float.Parse(gameStatsNode.Attributes["spawnJumpRate"].Value);
-			spawnTrapRate = (int)(float.Parse(gameStatsNode.Attributes["spawnTrapRate"].Value));
+			// The data file's decimals are read the same in every culture; a missing attribute
+			// throws; when there are several game nodes, the last one wins.
+			spawnEnemyRate = float.Parse(gameStatsNode.Attributes["spawnEnemyRate"].Value, CultureInfo.InvariantCulture);
+			spawnJumpRate = float.Parse(gameStatsNode.Attributes["spawnJumpRate"].Value, CultureInfo.InvariantCulture);
+			spawnTrapRate = (int)(float.Parse(gameStatsNode.Attributes["spawnTrapRate"].Value, CultureInfo.InvariantCulture));
 			
 			Debug.Log("Gameplay Stats Loaded " + spawnEnemyRate + " " + spawnJumpRate + " " + spawnTrapRate);
 		}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -116,8 +117,8 @@ public class PowerupManager : MonoBehaviour {
 		Hashtable stats = StatManager.GetStatsForLevel(powerupName,StatManager.Type.Power,puLevel);
 		
 		if (stats != null) {
-			pu.duration = System.Convert.ToSingle(stats["duration"]);
-			pu.stat1 = System.Convert.ToSingle(stats["stat1"]);
+			pu.duration = System.Convert.ToSingle(stats["duration"], CultureInfo.InvariantCulture);
+			pu.stat1 = System.Convert.ToSingle(stats["stat1"], CultureInfo.InvariantCulture);
 			pu.modelName = System.Convert.ToString(stats["modelName"]);
 		}
 		else {
@@ -185,9 +186,9 @@ public class PowerupManager : MonoBehaviour {
 	public void ShieldDamaged(float damage) {
 		if (Shield != null) {
 			Shield.stat1 -= damage;
-			if (Shield.stat1 < 0) {
-				// The negative duration lets Update drop it from activePowerups on the next frame.
-				Shield.duration = -1;
+			if (Shield.stat1 <= 0) {
+				// Dropped from activePowerups now, so a shield picked up before the next Update stays.
+				activePowerups.Remove(Shield);
 				DeactivatePowerup(Shield.name);
 			}
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -115,21 +116,28 @@ public class JobTests
 
 	[Fact]
 	public void Boost() {
-		Run.Start("Game", () => PlayerPrefs.SetInt("Boost_Power", 3));
+		Run.Start("Game", () => {
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a decimal comma
+			PlayerPrefs.SetInt("Boost_Power", 2);
+		});
 		Camera view = CameraManager.instance.camera;
 		Run.Seconds(1);
 		Run.Press(KeyCode.Space); // locked while the head start is offered
 		Assert.Equal(1f, Slider(Hud + "BottomRight/Panel/BoostButton/Cooldown"));
 		Assert.True(view.fieldOfView < 75f);
-		Run.Seconds(4.5f);
+		Object near = Object.Instantiate(Resources.Load("Riders/Opponent"), Player.transform.position + Player.transform.right * 3, Player.transform.rotation);
+		Run.Seconds(0.1f);
+		Assert.Equal("button_bomb", Sprite(Hud + "BottomLeft2/Panel/PowerupButton/Background")); // in the offer's place
+		Object.Destroy(near);
+		Run.Seconds(4.4f);
 		Run.Click(Hud + "BottomRight/Panel/BoostButton");
 		Run.Seconds(1);
-		Assert.Equal(0.75f, Slider(Hud + "BottomRight/Panel/BoostButton/Cooldown"), 1); // 1 s of level 3's 4 s
+		Assert.Equal(0.78f, Slider(Hud + "BottomRight/Panel/BoostButton/Cooldown"), 2); // 1 s of level 2's "4.5" s
 		Assert.True(view.fieldOfView > 100f);
 		Assert.True(Player.effects.leftLight.enabled);
 		Assert.Equal(0.25f, CameraBlur.Instance.blurPlaneMaterial.GetColor("_TintColor").a, 2);
 		Run.Press(KeyCode.Space); // refused during the cooldown
-		Assert.True(Slider(Hud + "BottomRight/Panel/BoostButton/Cooldown") < 0.75f);
+		Assert.True(Slider(Hud + "BottomRight/Panel/BoostButton/Cooldown") < 0.78f);
 		Run.Seconds(3.5f);
 		Assert.Equal(0f, Slider(Hud + "BottomRight/Panel/BoostButton/Cooldown"));
 		Assert.Equal(0f, CameraBlur.Instance.blurPlaneMaterial.GetColor("_TintColor").a);
@@ -148,11 +156,12 @@ public class JobTests
 		Beside(rider, 3, 0.3f);
 		Run.Press(KeyCode.S); // the locked flail is skipped
 		Assert.Equal("button_switchweapon_shrinkray", Sprite(Hud + "BottomLeft/Panel/WeaponButton/Icon"));
+		rider.transform.localScale = Vector3.one * 0.355f; // as after many rays
 		Input.SetKey(KeyCode.A, true); // the ray is held, then released
 		Beside(rider, -3, 0.5f);
 		Input.SetKey(KeyCode.A, false);
 		Beside(rider, -3, 0.5f);
-		Assert.True(rider.transform.localScale.x < 1f); // shrunk
+		Assert.Equal(1, GameManager.instance.enemiesKilled); // shrunk below 0.35: a kill
 		Run.Click(Hud + "BottomLeft/Panel/WeaponButton");
 		Assert.Equal("button_switchweapon_bat", Sprite(Hud + "BottomLeft/Panel/WeaponButton/Icon"));
 	}
@@ -176,9 +185,11 @@ public class JobTests
 		Beside(rider, 3, 1);
 		Assert.True(rider.effects.leftLight.enabled); // drafting the player
 		Assert.True(Player.life.health < 100f);
-		Run.Press(KeyCode.D);
-		Beside(rider, 3, 0.8f);
-		Run.Press(KeyCode.D); // the second hit of 100 kills
+		AnimationState wheel = rider.GetComponentInChildren<Animation>()["wheel_turn"];
+		float turned = wheel.time;
+		Run.Seconds(Run.Frame);
+		Assert.NotEqual(turned, wheel.time); // its wheel spins on
+		Run.Press(KeyCode.D); // a hit of 100 at full health kills
 		Beside(rider, 3, 0.3f);
 		Assert.Equal(GyroManager.GyroState.Dead, rider.state);
 		Assert.Equal(1, GameManager.instance.enemiesKilled);
@@ -362,7 +373,7 @@ public class JobTests
 		Assert.Equal(distance, Run.Label(GameOver + "Achievements/Record2/Label"));
 		Assert.Equal(GameManager.instance.distance, PlayerPrefs.GetFloat("TOP1", 0));
 		Assert.Equal("7", Run.Label(GameOver + "UpgradeNumber/Number")); // the 400 rates and the 250 tokens
-		Assert.NotNull(GameObject.Find(GameOver + "StoreAlert"));
+		Assert.Equal(new Vector3(Screen.width, Screen.height, 0), GameObject.Find(GameOver + "StoreAlert").GetComponent<BoxCollider>().size); // shown over the screen
 		string opened = Printed(() => { Run.Click(GameOver + "TwitterButton"); Run.Click(GameOver + "WebpageButton"); Run.Seconds(0.3f); });
 		Assert.Contains("OpenURL: https://twitter.com/intent/tweet?text=", opened);
 		Assert.Contains("OpenURL: http://www.redirect.example/", opened);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using UnityEngine;
@@ -55,7 +56,7 @@ public class StatManagerRules
 
 	[Fact]
 	public void SpawnRates_ComeFromTheGameElement_TrapRateCutToWhole() {
-		Run.Start("Game");
+		Run.Start("Game", () => CultureInfo.CurrentCulture = new CultureInfo("de-DE")); // a decimal comma
 		StatManager.LoadGameplayStats(RuleHelp.Xml("<data><game spawnEnemyRate='2.5' spawnJumpRate='0.5' spawnTrapRate='3.7'/></data>"));
 		Assert.Equal(2.5f, StatManager.spawnEnemyRate);
 		Assert.Equal(0.5f, StatManager.spawnJumpRate);
@@ -265,8 +266,8 @@ public class HealthRules
 		Run.Start("Game");
 		GyroManager player = RuleHelp.Player;
 		player.pm.ActivatePowerup("Shield");	// level 0: strength 100
-		player.life.TakeDamage(60f, PlayerManager.UnlockableType.BaseBallBat);
-		player.life.TakeDamage(60f, PlayerManager.UnlockableType.BaseBallBat);
+		player.life.TakeDamage(50f, PlayerManager.UnlockableType.BaseBallBat);
+		player.life.TakeDamage(50f, PlayerManager.UnlockableType.BaseBallBat);
 		Assert.Equal(100f, player.life.health);
 		Assert.False(player.pm.hasShield());
 		player.life.TakeDamage(30f, PlayerManager.UnlockableType.BaseBallBat);
@@ -348,12 +349,12 @@ public class TurnPriorityRules
 	[InlineData(AI.TurnPriority.None, true, "Wall", true, AI.TurnPriority.LeftWall)]
 	[InlineData(AI.TurnPriority.LeftObstacle, false, "Wall", false, AI.TurnPriority.RightWall)]
 	[InlineData(AI.TurnPriority.LeftWall, false, "Wall", true, AI.TurnPriority.LeftWall)]
-	[InlineData(AI.TurnPriority.None, true, "obstacle_ramp", true, AI.TurnPriority.LeftObstacle)]
+	[InlineData(AI.TurnPriority.None, true, "obstacle_ramp", true, AI.TurnPriority.None)]
 	[InlineData(AI.TurnPriority.RightWall, true, "obstacle_ramp", true, AI.TurnPriority.RightWall)]
 	[InlineData(AI.TurnPriority.None, false, "obstacle_ramp", false, AI.TurnPriority.None)]
 	[InlineData(AI.TurnPriority.None, false, "obstacle_rail", false, AI.TurnPriority.RightObstacle)]
 	[InlineData(AI.TurnPriority.RightObstacle, true, "obstacle_rail", false, AI.TurnPriority.RightObstacle)]
-	[InlineData(AI.TurnPriority.None, true, "obstacle_rail", true, AI.TurnPriority.None)]
+	[InlineData(AI.TurnPriority.None, true, "obstacle_rail", true, AI.TurnPriority.LeftObstacle)]
 	public void SideSensors_SetTheTurnPriority(AI.TurnPriority before, bool left, string touched, bool enter, AI.TurnPriority after) {
 		Run.Start("Game");
 		AI ai = RuleHelp.Opponent(30f).ai;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -17,6 +18,7 @@ public static class Run
 		Application.persistentDataPath = Path.Combine(AppContext.BaseDirectory, "Saved");
 		if (Directory.Exists(Application.persistentDataPath)) Directory.Delete(Application.persistentDataPath, true);
 		Directory.CreateDirectory(Application.persistentDataPath);
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		if (prepare != null) prepare();
 		Scenes.Register();
 		Application.LoadLevel(scene);

@@ -238,9 +238,9 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner) {
+		internal static void StopCoroutines(MonoBehaviour owner, string name = null) {
 			foreach (Coroutine co in coroutines) {
-				if (co.owner == (object)owner) co.done = true;
+				if (co.owner == (object)owner && (name == null || co.name == name)) co.done = true;
 			}
 			coroutines.RemoveAll(co => co.done);
 		}

@@ -236,8 +236,11 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName, object value) {
 			MethodInfo m = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
 			IEnumerator routine = (IEnumerator)m.Invoke(this, value == null ? null : new object[] { value });
-			return Engine.StartCoroutine(this, routine);
+			Coroutine co = Engine.StartCoroutine(this, routine);
+			co.name = methodName;
+			return co;
 		}
+		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 
@@ -245,6 +248,7 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
+		internal string name;
 		internal object wait;
 		internal int resumeFrame;
 		internal bool done;

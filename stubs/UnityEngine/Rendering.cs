@@ -149,6 +149,9 @@ public class RenderTexture : Texture {
 		this.height = height;
 		this.depth = depth;
 	}
+
+	// No graphics memory is held here, so there is nothing to free.
+	public void Release() { }
 }
 
 public class Camera : Behaviour {
