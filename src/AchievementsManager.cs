@@ -145,8 +145,7 @@ public class AchievementsManager : MonoBehaviour {
 						achievementCompleted = false;
 						// The level is parsed after the name and reduced by one to a zero-based
 						// index.
-						int index = a.name.Length - 1;
-						string ss = r.identifier.Substring(index+1);
+						string ss = r.identifier.Substring(a.name.Length);
 						int prevLevel = System.Convert.ToInt32(ss) - 1;
 
 						a.SetPreviousPlaythroughValues(prevLevel, r.percentComplete);

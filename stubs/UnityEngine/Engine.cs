@@ -164,7 +164,7 @@ namespace UnityEngine
 		internal static void ActiveChanged(GameObject go) {
 			foreach (Component c in go.GetComponentsInChildren<Component>(true)) {
 				if (c.owner.activeInHierarchy) TryAwake(c);
-				else if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c);
+				else if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c, null);
 			}
 		}
 
@@ -231,16 +231,16 @@ namespace UnityEngine
 			}
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
-			Coroutine co = new Coroutine { owner = owner, routine = routine };
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
+			Coroutine co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
 			coroutines.Add(co);
 			Advance(co);
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, string name = null) {
+		internal static void StopCoroutines(MonoBehaviour owner, string methodName) {
 			foreach (Coroutine co in coroutines) {
-				if (co.owner == (object)owner && (name == null || co.name == name)) co.done = true;
+				if (co.owner == (object)owner && (methodName == null || co.methodName == methodName)) co.done = true;
 			}
 			coroutines.RemoveAll(co => co.done);
 		}
@@ -297,7 +297,7 @@ namespace UnityEngine
 				comp.owner.components.Remove(comp);
 				MonoBehaviour m = comp as MonoBehaviour;
 				if ((object)m != null) {
-					StopCoroutines(m);
+					StopCoroutines(m, null);
 					if (m.awoken) Invoke(m, "OnDestroy", null, false);
 				}
 				return;

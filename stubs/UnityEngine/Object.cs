@@ -231,24 +231,22 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value) {
 			MethodInfo m = Engine.FindMethod(GetType(), methodName, value == null ? 0 : 1);
 			IEnumerator routine = (IEnumerator)m.Invoke(this, value == null ? null : new object[] { value });
-			Coroutine co = Engine.StartCoroutine(this, routine);
-			co.name = methodName;
-			return co;
+			return Engine.StartCoroutine(this, routine, methodName);
 		}
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 	}
 
 	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string name;
+		internal string methodName;
 		internal object wait;
 		internal int resumeFrame;
 		internal bool done;
