@@ -69,28 +69,28 @@ public class Chunk : MonoBehaviour {
 
 	/// <summary>
 	/// Names are three-digit, zero-padded and start at 001, and scanning stops at the first gap.
-	/// With 001 to 012 present, the first loop adds 001 to 009 and ends with num at 10. The second
-	/// loop adds 010 to 012 and stops at 13, so the third loop is skipped.
+	/// With 001 to 012 present, the first loop adds 001 to 009 and ends with nodeNumber at 10. The
+	/// second loop adds 010 to 012 and stops at 13, so the third loop is skipped.
 	/// </summary>
 	private void RegisterObstacleNodes() {
 		obstaclesNodes = new List<Transform>();
-		int num = 1;
-		while (num < 10 && transform.Find("CONNECTOR_START/NODE_OBSTACLE00" + num) != null) {
-			obstaclesNodes.Add(transform.Find("CONNECTOR_START/NODE_OBSTACLE00" + num));
-			num++;
+		int nodeNumber = 1;
+		while (nodeNumber < 10 && transform.Find("CONNECTOR_START/NODE_OBSTACLE00" + nodeNumber) != null) {
+			obstaclesNodes.Add(transform.Find("CONNECTOR_START/NODE_OBSTACLE00" + nodeNumber));
+			nodeNumber++;
 		}
 
-		if (num == 10) {
-			while (num < 100 && transform.Find("CONNECTOR_START/NODE_OBSTACLE0" + num) != null) {
-				obstaclesNodes.Add(transform.Find("CONNECTOR_START/NODE_OBSTACLE0" + num));
-				num++;
+		if (nodeNumber == 10) {
+			while (nodeNumber < 100 && transform.Find("CONNECTOR_START/NODE_OBSTACLE0" + nodeNumber) != null) {
+				obstaclesNodes.Add(transform.Find("CONNECTOR_START/NODE_OBSTACLE0" + nodeNumber));
+				nodeNumber++;
 			}
 		}
 
-		if (num == 100) {
-			while (num < 1000 && transform.Find("CONNECTOR_START/NODE_OBSTACLE" + num) != null) {
-				obstaclesNodes.Add(transform.Find("CONNECTOR_START/NODE_OBSTACLE" + num));
-				num++;
+		if (nodeNumber == 100) {
+			while (nodeNumber < 1000 && transform.Find("CONNECTOR_START/NODE_OBSTACLE" + nodeNumber) != null) {
+				obstaclesNodes.Add(transform.Find("CONNECTOR_START/NODE_OBSTACLE" + nodeNumber));
+				nodeNumber++;
 			}
 		}
 	}
@@ -100,10 +100,8 @@ public class Chunk : MonoBehaviour {
 	/// exact component set onto each named child. Setup runs later and depends on these names.
 	/// </summary>
 	private void CheckSetup() {
-		Vector3 newPos = new Vector3(-5000f, 0f, 0f);
-		Vector3 euler = new Vector3(0f, 180f, 0f);
-		transform.localPosition = newPos;
-		transform.localEulerAngles = euler;
+		transform.localPosition = new Vector3(-5000f, 0f, 0f);
+		transform.localEulerAngles = new Vector3(0f, 180f, 0f);
 		// Assigned to every MeshCollider under the piece at the end of this method.
 		pMaterial = (PhysicMaterial)Resources.Load("Physics/Track");
 		transform.tag = "Chunk";
@@ -117,54 +115,52 @@ public class Chunk : MonoBehaviour {
 		Tools.getBoneInTransform(transform, "COLLISION_WALLS").tag = "Wall";
 		CheckErrorInChunk("CONNECTOR_END", "CONNECTOR_START");
 		CheckErrorInChunk("COLLISION_OUTOFBOUNDS", "CONNECTOR_START", "MeshFilter", "MeshCollider", "OutOfBounds");
-		Transform boneInTransform = Tools.getBoneInTransform(transform, "additive_objects");
-		if (boneInTransform != null) {
-			MeshRenderer component = boneInTransform.GetComponent<MeshRenderer>();
-			component.material.shader = Shader.Find("Custom/CustomAdditive");
+		Transform additiveObjects = Tools.getBoneInTransform(transform, "additive_objects");
+		if (additiveObjects != null) {
+			additiveObjects.GetComponent<MeshRenderer>().material.shader = Shader.Find("Custom/CustomAdditive");
 		}
 
 		// PATH_NODES is created empty when absent, so the check below and LoadPathNodes always
 		// find it if CONNECTOR_START exists.
 		if (transform.Find("CONNECTOR_START/PATH_NODES") == null) {
-			GameObject gameObject = new GameObject();
-			gameObject.name = "PATH_NODES";
-			gameObject.transform.parent = transform.Find("CONNECTOR_START");
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localEulerAngles = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject pathNodesObject = new GameObject();
+			pathNodesObject.name = "PATH_NODES";
+			pathNodesObject.transform.parent = transform.Find("CONNECTOR_START");
+			pathNodesObject.transform.localPosition = Vector3.zero;
+			pathNodesObject.transform.localEulerAngles = Vector3.zero;
+			pathNodesObject.transform.localScale = Vector3.one;
 		}
 
 		CheckErrorInChunk("PATH_NODES", "CONNECTOR_START");
 		// Uses the same 001–999 gap-terminated numbering as RegisterObstacleNodes.
 		// CheckCorkScrewRightPathNodes is only reached for 010 and above, so nodes 001 to 009 are
 		// never repositioned.
-		int num = 1;
-		while (num < 10 && Tools.getBoneInTransform(transform, "NODE00" + num) != null) {
-			CheckErrorInChunk("NODE00" + num, "PATH_NODES");
-			num++;
+		int nodeNumber = 1;
+		while (nodeNumber < 10 && Tools.getBoneInTransform(transform, "NODE00" + nodeNumber) != null) {
+			CheckErrorInChunk("NODE00" + nodeNumber, "PATH_NODES");
+			nodeNumber++;
 		}
 
-		if (num == 10) {
-			while (num < 100 && Tools.getBoneInTransform(transform, "NODE0" + num) != null) {
-				CheckErrorInChunk("NODE0" + num, "PATH_NODES");
-				CheckCorkScrewRightPathNodes("NODE0" + num);
-				num++;
+		if (nodeNumber == 10) {
+			while (nodeNumber < 100 && Tools.getBoneInTransform(transform, "NODE0" + nodeNumber) != null) {
+				CheckErrorInChunk("NODE0" + nodeNumber, "PATH_NODES");
+				CheckCorkScrewRightPathNodes("NODE0" + nodeNumber);
+				nodeNumber++;
 			}
 		}
 
-		if (num == 100) {
-			while (num < 1000 && Tools.getBoneInTransform(transform, "NODE" + num) != null) {
-				CheckErrorInChunk("NODE" + num, "PATH_NODES");
-				CheckCorkScrewRightPathNodes("NODE" + num);
-				num++;
+		if (nodeNumber == 100) {
+			while (nodeNumber < 1000 && Tools.getBoneInTransform(transform, "NODE" + nodeNumber) != null) {
+				CheckErrorInChunk("NODE" + nodeNumber, "PATH_NODES");
+				CheckCorkScrewRightPathNodes("NODE" + nodeNumber);
+				nodeNumber++;
 			}
 		}
 
 		CheckErrorInChunk(transform.name, "CONNECTOR_START", "MeshFilter", "MeshRenderer");
 		// Collision meshes keep the track physics material but are drawn only when the collider
 		// sits on the object named like the piece itself.
-		MeshCollider[] componentsInChildren = GetComponentsInChildren<MeshCollider>();
-		foreach (MeshCollider meshCollider in componentsInChildren) {
+		foreach (MeshCollider meshCollider in GetComponentsInChildren<MeshCollider>()) {
 			meshCollider.material = pMaterial;
 			if (meshCollider.name != transform.name && meshCollider.GetComponent<MeshRenderer>() != null) {
 				meshCollider.GetComponent<MeshRenderer>().enabled = false;
@@ -274,8 +270,8 @@ public class Chunk : MonoBehaviour {
 	/// showDebug.
 	/// </summary>
 	private void CheckErrorInChunk(string name, string parent, params string[] components) {
-		Transform boneInTransform = Tools.getBoneInTransform(transform, name);
-		if (boneInTransform == null) {
+		Transform bone = Tools.getBoneInTransform(transform, name);
+		if (bone == null) {
 			if (showDebug) {
 				Debug.LogError(transform.name + ": Cannot find bone: " + name);
 			}
@@ -286,14 +282,14 @@ public class Chunk : MonoBehaviour {
 
 			return;
 		} else if (parent == string.Empty) {
-			if (boneInTransform.parent != transform) {
+			if (bone.parent != transform) {
 				if (showDebug) {
 					Debug.LogWarning(transform.name + ": Changing the parent of " + name + " to the root transform.");
 				}
 
-				boneInTransform.parent = transform;
+				bone.parent = transform;
 			}
-		} else if (boneInTransform.parent == null || boneInTransform.parent.name != parent) {
+		} else if (bone.parent == null || bone.parent.name != parent) {
 			Transform parentBone = Tools.getBoneInTransform(transform, parent);
 			if (parentBone == null) {
 				if (showDebug) {
@@ -308,55 +304,55 @@ public class Chunk : MonoBehaviour {
 					Debug.LogWarning(transform.name + ": Changing the parent of " + name + " to " + parent + ".");
 				}
 
-				boneInTransform.parent = parentBone;
+				bone.parent = parentBone;
 			}
 		}
 
 		// Leaves the object with exactly the listed component types plus Transform, with types
 		// matched by their short type name.
-		Component[] existingComponents = boneInTransform.GetComponents<Component>();
-		List<string> list = new List<string>();
-		List<string> list2 = new List<string>();
+		Component[] existingComponents = bone.GetComponents<Component>();
+		List<string> presentTypes = new List<string>();
+		List<string> listedTypes = new List<string>();
 		if (components.Length != existingComponents.Length && showDebug) {
 			Debug.LogWarning(transform.name + ": " + name + " does not have the right amount of components.  Readjusting...");
 		}
 
 		foreach (Component component in existingComponents) {
-			list.Add(component.GetType().Name);
+			presentTypes.Add(component.GetType().Name);
 		}
 
-		foreach (string item in components) {
-			list2.Add(item);
+		foreach (string typeName in components) {
+			listedTypes.Add(typeName);
 		}
 
 		// Types present but not listed, together with types listed but absent. Example: present
 		// {Transform, MeshFilter, BoxCollider} and listed {MeshFilter, MeshCollider} give
 		// {Transform, BoxCollider, MeshCollider}. Transform is dropped, BoxCollider is destroyed
 		// below, and MeshCollider is skipped because GetComponent finds none.
-		List<string> list3 = Except(list, list2);
-		if (list3.Contains("Transform")) {
-			list3.Remove("Transform");
+		List<string> mismatchedTypes = Except(presentTypes, listedTypes);
+		if (mismatchedTypes.Contains("Transform")) {
+			mismatchedTypes.Remove("Transform");
 		}
 
-		foreach (string item2 in list3) {
-			if (boneInTransform.GetComponent(item2) != null) {
+		foreach (string typeName in mismatchedTypes) {
+			if (bone.GetComponent(typeName) != null) {
 				if (showDebug) {
-					Debug.LogWarning(transform.name + ": Removing the " + item2 + " component from " + name + " because it is unused.");
+					Debug.LogWarning(transform.name + ": Removing the " + typeName + " component from " + name + " because it is unused.");
 				}
 
-				UnityEngine.Object.Destroy(boneInTransform.GetComponent(item2));
+				UnityEngine.Object.Destroy(bone.GetComponent(typeName));
 			}
 		}
 
 		// Adding iterates the listed types rather than the difference, so anything listed but
 		// absent is added by name.
-		foreach (string item3 in list2) {
-			if (boneInTransform.GetComponent(item3) == null) {
+		foreach (string typeName in listedTypes) {
+			if (bone.GetComponent(typeName) == null) {
 				if (showDebug) {
-					Debug.LogWarning(transform.name + ": Adding the " + item3 + " component to " + name + " because it is missing.");
+					Debug.LogWarning(transform.name + ": Adding the " + typeName + " component to " + name + " because it is missing.");
 				}
 
-				boneInTransform.gameObject.AddComponent(item3);
+				bone.gameObject.AddComponent(typeName);
 			}
 		}
 	}
@@ -366,29 +362,29 @@ public class Chunk : MonoBehaviour {
 	/// of B not in A, each kept in first-seen order.
 	/// </summary>
 	public List<string> Except(List<string> A, List<string> B) {
-		List<string> list = new List<string>();
+		List<string> result = new List<string>();
 		foreach (string item in A) {
-			if (!B.Contains(item) && !list.Contains(item)) {
-				list.Add(item);
+			if (!B.Contains(item) && !result.Contains(item)) {
+				result.Add(item);
 			}
 		}
 
-		foreach (string item2 in B) {
-			if (!A.Contains(item2) && !list.Contains(item2)) {
-				list.Add(item2);
+		foreach (string item in B) {
+			if (!A.Contains(item) && !result.Contains(item)) {
+				result.Add(item);
 			}
 		}
 
-		return list;
+		return result;
 	}
 
 	public void LoadPathNodes() {
-		Transform boneInTransform = Tools.getBoneInTransform(transform, "PATH_NODES");
+		Transform pathNodesParent = Tools.getBoneInTransform(transform, "PATH_NODES");
 		pathNodes = new ArrayList();
 		// Iterating a Transform visits only its direct children, in hierarchy order, not name
 		// order.
-		foreach (Transform item in boneInTransform) {
-			pathNodes.Add(item);
+		foreach (Transform node in pathNodesParent) {
+			pathNodes.Add(node);
 		}
 	}
 
@@ -399,13 +395,13 @@ public class Chunk : MonoBehaviour {
 	/// </summary>
 	public void ConnectToChunk(Transform chunkToConnectTo) {
 		if (chunkToConnectTo != null) {
-			Transform transform = chunkToConnectTo.GetComponent<Chunk>().endConnectionNode;
-			this.transform.position = transform.position;
+			Transform connector = chunkToConnectTo.GetComponent<Chunk>().endConnectionNode;
+			transform.position = connector.position;
 			Vector3 eulerAngles = chunkToConnectTo.eulerAngles;
-			eulerAngles.y += transform.localEulerAngles.z;
-			this.transform.eulerAngles = eulerAngles;
+			eulerAngles.y += connector.localEulerAngles.z;
+			transform.eulerAngles = eulerAngles;
 		} else {
-			this.transform.position = Vector3.zero;
+			transform.position = Vector3.zero;
 		}
 
 		Activate();
@@ -416,17 +412,15 @@ public class Chunk : MonoBehaviour {
 	/// other piece returns zero except y, which carries the connector's local z angle.
 	/// </summary>
 	private Vector3 ModByChunk(Transform connectionNode) {
-		string name = connectionNode.parent.parent.name;
-		Vector3 zero = Vector3.zero;
-		if (name == "road_right_down") {
-			float x = 0f;
-			float z = connectionNode.localRotation.eulerAngles.z;
-			zero.Set(x, z, -0.9f);
-			return zero;
+		string pieceName = connectionNode.parent.parent.name;
+		Vector3 mod = Vector3.zero;
+		if (pieceName == "road_right_down") {
+			mod.Set(0f, connectionNode.localRotation.eulerAngles.z, -0.9f);
+			return mod;
 		}
 
-		zero.Set(0f, connectionNode.localRotation.eulerAngles.z, 0f);
-		return zero;
+		mod.Set(0f, connectionNode.localRotation.eulerAngles.z, 0f);
+		return mod;
 	}
 
 	public void Activate() {
@@ -478,8 +472,8 @@ public class Chunk : MonoBehaviour {
 		Gizmos.color = Color.red;
 		if (pathNodes != null) {
 			for (int j = 0; j < pathNodes.Count; j++) {
-				Transform transform = (Transform)pathNodes[j];
-				Gizmos.DrawSphere(transform.position, 1f);
+				Transform node = (Transform)pathNodes[j];
+				Gizmos.DrawSphere(node.position, 1f);
 			}
 		}
 	}
