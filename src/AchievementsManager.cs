@@ -145,8 +145,8 @@ public class AchievementsManager : MonoBehaviour {
 						achievementCompleted = false;
 						// The level is parsed after the name and reduced by one to a zero-based
 						// index.
-						string ss = r.identifier.Substring(a.name.Length);
-						int prevLevel = System.Convert.ToInt32(ss) - 1;
+						string levelDigits = r.identifier.Substring(a.name.Length);
+						int prevLevel = System.Convert.ToInt32(levelDigits) - 1;
 
 						a.SetPreviousPlaythroughValues(prevLevel, r.percentComplete);
 						break;

@@ -498,12 +498,12 @@ public class AttackController : BaseController {
         //Detect if near deadly enemies
         enemyDetection = Physics.OverlapSphere(transform.position, attackAlertRadius);
         //default the state
-        bool enMapped = true;
+        bool noEnemyNear = true;
 
         foreach (Collider c in enemyDetection) {
             if (c.tag == enemyTag) {
 
-                enMapped = false;
+                noEnemyNear = false;
 
                 //Dangerous because Left and Right have equal distance
                 //The enemy is on the right if this is true, and vice versa.
@@ -516,7 +516,7 @@ public class AttackController : BaseController {
         }
 
         //If nothing around, change to false.
-        if (enMapped) {
+        if (noEnemyNear) {
             Safe();
         }
         #endregion Detection

@@ -224,14 +224,14 @@ public class ChunkManager : MonoBehaviour {
     /// </summary>
     public Transform GetNextPathfindNodeInFog(Transform pathFindingTransform, Transform currentPathNode) 
     {
-        int closest = 0;
+        int nodeIndex = 0;
         if(currentPathNode != null && nodesInOrder.Contains(currentPathNode))
         {
-            closest = nodesInOrder.IndexOf(currentPathNode);
+            nodeIndex = nodesInOrder.IndexOf(currentPathNode);
             float fogDist = RenderSettings.fogEndDistance;
-            for( ; closest < nodesInOrder.Count; closest++) {
-                if(Vector3.Distance(CameraManager.instance.transform.position, ((Transform)nodesInOrder[closest]).position) > fogDist) {
-                    return (Transform)nodesInOrder[closest];
+            for( ; nodeIndex < nodesInOrder.Count; nodeIndex++) {
+                if(Vector3.Distance(CameraManager.instance.transform.position, ((Transform)nodesInOrder[nodeIndex]).position) > fogDist) {
+                    return (Transform)nodesInOrder[nodeIndex];
                 }
             }
             return null;
@@ -240,13 +240,13 @@ public class ChunkManager : MonoBehaviour {
             // With no usable current node it walks back from the newest point and stops at the
             // first one inside the fog. The result is the earliest point of the trailing run that
             // lies entirely beyond the fog, or null if the last point is visible.
-            closest = nodesInOrder.Count - 1;
+            nodeIndex = nodesInOrder.Count - 1;
             float fogDist = RenderSettings.fogEndDistance;
             Transform candidate = null;
-            for(; closest >= 0; closest--)
+            for(; nodeIndex >= 0; nodeIndex--)
             {
-                if(Vector3.Distance(CameraManager.instance.transform.position, ((Transform)nodesInOrder[closest]).position) > fogDist) {
-                    candidate = (Transform)nodesInOrder[closest];
+                if(Vector3.Distance(CameraManager.instance.transform.position, ((Transform)nodesInOrder[nodeIndex]).position) > fogDist) {
+                    candidate = (Transform)nodesInOrder[nodeIndex];
                 } else {
                     break;
                 }
@@ -257,7 +257,7 @@ public class ChunkManager : MonoBehaviour {
 
     public Transform GetNextPathfindNode(Transform pathFindingTransform, Transform currentPathNode) 
     {
-        int closest = 0;
+        int nodeIndex = 0;
         if (GameManager.instance.player.state == GyroManager.GyroState.Dead)
         {
 
@@ -265,10 +265,10 @@ public class ChunkManager : MonoBehaviour {
         }
         if (nodesInOrder.Contains(currentPathNode))
         {
-            closest = nodesInOrder.IndexOf(currentPathNode);
+            nodeIndex = nodesInOrder.IndexOf(currentPathNode);
             // A null result means the known route has run out.
-            if((closest + 1) < nodesInOrder.Count && nodesInOrder[closest + 1] != null)
-                return (Transform)nodesInOrder [closest + 1];
+            if((nodeIndex + 1) < nodesInOrder.Count && nodesInOrder[nodeIndex + 1] != null)
+                return (Transform)nodesInOrder [nodeIndex + 1];
             else {
                 return null;
             }
@@ -289,21 +289,21 @@ public class ChunkManager : MonoBehaviour {
 
         // Only nodes closer than 150 units and within 50 degrees of the facing direction count. If
         // none match, the current node is kept.
-        float distLoop, shortestdistance = 150;
+        float distance, shortestDistance = 150;
         Vector3 dirToNode;
         
         foreach (Transform node in nodesInOrder){        
             if(node == currentPathNode) { continue; }
             
-            distLoop = Vector3.Distance(node.position, pathFindingTransform.position);
+            distance = Vector3.Distance(node.position, pathFindingTransform.position);
             
             dirToNode = node.position - pathFindingTransform.position;
             dirToNode = dirToNode.normalized;
             
             float angle = Vector3.Angle(pathFindingTransform.forward, dirToNode);
 
-            if(angle < 50 && distLoop < shortestdistance) {
-                shortestdistance = distLoop;
+            if(angle < 50 && distance < shortestDistance) {
+                shortestDistance = distance;
                 nextPath = node;
             }
         }

@@ -242,11 +242,10 @@ public class CoinStoreUIManager : GameUIManager
 	int GetButtonCoinValue(Transform button)
 	{
 		Transform label = button.FindChild("CoinValue");
-		UILabel luabel = label.GetComponent<UILabel>();
-		string cost = luabel.text;
+		UILabel coinValueLabel = label.GetComponent<UILabel>();
+		string cost = coinValueLabel.text;
 		Debug.Log(button.name + " COST: " + cost);
-		int coinValue = int.Parse(cost.ToString());
-		return coinValue;
+		return int.Parse(cost);
 	}
 
 	// Update banks so they show the right amounts.

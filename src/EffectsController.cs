@@ -263,8 +263,8 @@ public class EffectsController : BaseController {
     /// </summary>
     IEnumerator BlinkMe() {
         //One second of blink
-        float interval = Time.time;
-        float endTime = interval + 1;
+        float nextToggleTime = Time.time;
+        float endTime = nextToggleTime + 1;
 
         //Blink for a second
         while(Time.time < endTime) {
@@ -276,11 +276,11 @@ public class EffectsController : BaseController {
                 break;
             }
 
-            if(Time.time > interval) {
+            if(Time.time > nextToggleTime) {
                 gyroManager.modelManager.mesh.enabled = !gyroManager.modelManager.mesh.enabled;
 
                 //become visible / invisible every 0.1 seconds
-                interval += 0.1f;
+                nextToggleTime += 0.1f;
             }
             yield return null;
         }

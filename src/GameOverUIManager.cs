@@ -151,8 +151,8 @@ public class GameOverUIManager : GameUIManager {
 		
 		// A count of 0 hides the badge. Otherwise it shows the capped count, so 150 affordable
 		// items would display as 99.
-		UILabel num = UpgradeNumberObject.GetComponentInChildren<UILabel>();
-		num.text = numItemsCanBuy.ToString();
+		UILabel countLabel = UpgradeNumberObject.GetComponentInChildren<UILabel>();
+		countLabel.text = numItemsCanBuy.ToString();
 		
 		if(numItemsCanBuy == 0)	{
 			NGUITools.SetActive(UpgradeNumberObject, false);

@@ -83,8 +83,8 @@ public class Hazard : Obstacle
 	/// Returns the first child handler whose object name matches, or null when none does.
 	/// </summary>
 	HazardCollisionHandler FindHazardCollisionHandler(string name){
-		HazardCollisionHandler[] col = gameObject.GetComponentsInChildren<HazardCollisionHandler>();
-		foreach(HazardCollisionHandler h in col){
+		HazardCollisionHandler[] handlers = gameObject.GetComponentsInChildren<HazardCollisionHandler>();
+		foreach(HazardCollisionHandler h in handlers){
 			if(h.name == name)
 				return h;
 		}

@@ -43,12 +43,12 @@ public class MovementController : BaseController {
 		Setup();
 	}
 	void Setup() {
-		GameObject gameObject = new GameObject("wakeDetector",typeof(BoxCollider),typeof(RegisterTrigger),typeof(MeshRenderer));
-		gameObject.tag = "Sensor";
-		_wakeDetection = gameObject.GetComponent<BoxCollider>();
-		gameObject.transform.parent = transform;
-		gameObject.transform.localPosition = new Vector3(0,2.5f,0);
-		gameObject.transform.localEulerAngles = new Vector3(0,0,0);
+		GameObject wakeDetector = new GameObject("wakeDetector",typeof(BoxCollider),typeof(RegisterTrigger),typeof(MeshRenderer));
+		wakeDetector.tag = "Sensor";
+		_wakeDetection = wakeDetector.GetComponent<BoxCollider>();
+		wakeDetector.transform.parent = transform;
+		wakeDetector.transform.localPosition = new Vector3(0,2.5f,0);
+		wakeDetector.transform.localEulerAngles = new Vector3(0,0,0);
 		_wakeDetection.isTrigger = true;
 
 		if (!gyroManager.isPlayer) {
@@ -60,7 +60,7 @@ public class MovementController : BaseController {
 			_wakeDetection.size = new Vector3(10,15,100);
 		}
 
-		RegisterTrigger rt = gameObject.GetComponent<RegisterTrigger>();
+		RegisterTrigger rt = wakeDetector.GetComponent<RegisterTrigger>();
 		rt.controller = this;
 		rt.TriggerEnter += OnTriggerEnterFake;
 		rt.TriggerExit += OnTriggerExitFake;
@@ -110,11 +110,11 @@ public class MovementController : BaseController {
 	
 	void UpdateMovement() {
 		//Update reference vector
-		UpdateOrentation(0);
-		UpdateOrentation(5f);
-		UpdateOrentation(7f);
-		UpdateOrentation(10f);
-		UpdateOrentation(20f);
+		UpdateOrientation(0);
+		UpdateOrientation(5f);
+		UpdateOrientation(7f);
+		UpdateOrientation(10f);
+		UpdateOrientation(20f);
 		
 		FindAcceleration();
 		CheckBoost();
@@ -317,7 +317,7 @@ public class MovementController : BaseController {
 	
 	
 	//---------------------------- Calculates the rotation of the gyro from the surface below -------------------------------
-	public void UpdateOrentation(float posOffsetFactor){
+	public void UpdateOrientation(float posOffsetFactor){
 		
 		r = new Ray(gyroTransform.position - gyroTransform.up * posOffsetFactor, -gyroTransform.up);
 			

@@ -54,7 +54,6 @@ public class ObstacleManager : MonoBehaviour {
 				// Random.Range with integer bounds excludes the upper bound, so the count is 1 or
 				// 2.
 				int count = Random.Range(1, 3);
-				System.Random rng = new System.Random();
 				List<int> rigLocations = new List<int>();
 				for(int j = 0; j < count; j++){
 					GameObject currentObstacle = obstacles[Random.Range(0, obstacles.Count)];
@@ -164,8 +163,8 @@ public class ObstacleManager : MonoBehaviour {
 	
 	public void RemoveAllObstaclesOnChunk(Transform chunk){
 		// Coins under each obstacle are returned to the pool before the obstacle itself.
-		Obstacle[] obstacles = chunk.GetComponentsInChildren<Obstacle>();
-		foreach(Obstacle o in obstacles){
+		Obstacle[] chunkObstacles = chunk.GetComponentsInChildren<Obstacle>();
+		foreach(Obstacle o in chunkObstacles){
 			Coin[] coins = o.GetComponentsInChildren<Coin>();
 			foreach(Coin c in coins){
 				ObjectPoolManager.DestroyPooled(c.gameObject);

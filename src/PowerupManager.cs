@@ -88,21 +88,21 @@ public class PowerupManager : MonoBehaviour {
 	}
 	
 	public void ActivateTokenBasedPowerup(PlayerManager.UnlockableType type) {
-		List<TokenBasedPowerup> l = new List<TokenBasedPowerup>();
+		List<TokenBasedPowerup> tokens = new List<TokenBasedPowerup>();
 
 		if (type == PlayerManager.UnlockableType.Bomb)
-			l = bombTokens;
+			tokens = bombTokens;
 
 		if (type == PlayerManager.UnlockableType.HeadStart) 
-			l = headStartTokens;
+			tokens = headStartTokens;
 
 		if (type == PlayerManager.UnlockableType.Revive)	
-			l = reviveTokens;
+			tokens = reviveTokens;
 		
 		// Each use spends the first token and cuts the stored token count by one.
-		if (l.Count > 0) {
-			l[0].Activate();
-			l.RemoveAt(0);
+		if (tokens.Count > 0) {
+			tokens[0].Activate();
+			tokens.RemoveAt(0);
 			PlayerManager.SetTokenAmount(type,PlayerManager.GetTokenAmount(type)-1);
 		}
 	}
