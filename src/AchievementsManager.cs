@@ -45,7 +45,7 @@ public class Achievement
 		}
 		// Percent is recomputed from currentValue on every call, so a restored percent only
 		// persists where currentValue was also restored.
-		percentComplete = ((float)currentValue / (float)levelUpThresholds[currentLevel])*100;
+		percentComplete = ((float)currentValue / levelUpThresholds[currentLevel])*100;
 		
 		if(percentComplete >= 100.0f){
 			Debug.LogWarning("Achievement completed: " +name+". Old level = "+currentLevel+". New level = "+(currentLevel+1));
@@ -60,7 +60,7 @@ public class Achievement
 				allLevelsComplete = true;
 				return;
 			}
-			percentComplete = ((float) currentValue / (float)levelUpThresholds[currentLevel]) *100;
+			percentComplete = ((float) currentValue / levelUpThresholds[currentLevel]) *100;
 		}
 	}
 	/// <summary>

@@ -455,7 +455,7 @@ public class AttackController : BaseController {
         if (!gyroManager.isPlayer && !_playedAlertSound) {
             _playedAlertSound = true;
             AudioSource sound = ((GameObject)Instantiate(Resources.Load("Sounds/EnemySpawn"), transform.position, Quaternion.identity)).audio;
-            sound.pitch = 1 / ((float)gyroManager.goonType + 0.01f);
+            sound.pitch = 1 / (gyroManager.goonType + 0.01f);
         }
 
     }

@@ -58,7 +58,6 @@ public class CameraBlur : MonoBehaviour {
 		RenderTexture.active = renderTexture;
 		if(blurPlaneMaterial) {
 			blurPlaneMaterial.mainTexture = renderTexture;
-			Color oriColor = blurPlaneMaterial.GetColor(colorName);
 		}
 
 		if(targetCamera){

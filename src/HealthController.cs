@@ -90,7 +90,7 @@ public class HealthController : BaseController {
 	public void TakeDamage( float amount, PlayerManager.UnlockableType unlockableWeaponType)
 	{
 		// A shield absorbs the whole hit and health is untouched.
-		if ((bool)powerupManager && powerupManager.hasShield()){
+		if (powerupManager && powerupManager.hasShield()){
 			powerupManager.ShieldDamaged(amount);
 			lastDamageFromPlayer = false;
 			return;

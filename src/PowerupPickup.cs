@@ -32,7 +32,7 @@ public class PowerupPickup : MonoBehaviour {
 			// Assign a powerup to the player.
             if (col.tag == "Player") 
 			{
-				PowerupManager pm = (PowerupManager)col.GetComponent<PowerupManager>();
+				PowerupManager pm = col.GetComponent<PowerupManager>();
 				pm.ActivatePowerup(powerupName);
 				Destroy(gameObject);
 				return;

@@ -50,33 +50,33 @@ public class StoreItem : MonoBehaviour {
 	// Setup references based on itemType.
 	public void Awake()
 	{
-		powerButtonStates = (UIImageButton)Tools.getBoneInTransform(transform, "UpgradePowerButton").GetComponent<UIImageButton>();
-		powerButtonPrice = (UILabel)Tools.getBoneInTransform(transform, "PowerPrice").GetComponent<UILabel>();
-		powerButtonImage = (UISprite)Tools.getBoneInTransform(transform, "PowerPriceContainer").GetComponent<UISprite>();
+		powerButtonStates = Tools.getBoneInTransform(transform, "UpgradePowerButton").GetComponent<UIImageButton>();
+		powerButtonPrice = Tools.getBoneInTransform(transform, "PowerPrice").GetComponent<UILabel>();
+		powerButtonImage = Tools.getBoneInTransform(transform, "PowerPriceContainer").GetComponent<UISprite>();
 		
 		if (itemType == ItemType.Weapon || itemType == ItemType.Powerup)
 		{
-			itemPowerImage = (UISprite)Tools.getBoneInTransform(transform, "ItemPower").GetComponent<UISprite>();
-			addImage = (UISprite)Tools.getBoneInTransform(transform, "AddImage").GetComponent<UISprite>();
-			addBackground = (UISprite)Tools.getBoneInTransform(transform, "AddBackground").GetComponent<UISprite>();
+			itemPowerImage = Tools.getBoneInTransform(transform, "ItemPower").GetComponent<UISprite>();
+			addImage = Tools.getBoneInTransform(transform, "AddImage").GetComponent<UISprite>();
+			addBackground = Tools.getBoneInTransform(transform, "AddBackground").GetComponent<UISprite>();
 		}
 
 		if (itemType == ItemType.Weapon)
 		{
-			rateButtonStates = (UIImageButton)Tools.getBoneInTransform(transform, "UpgradeRateButton").GetComponent<UIImageButton>();
-			rateButtonPrice = (UILabel)Tools.getBoneInTransform(transform, "RatePrice").GetComponent<UILabel>();
-			rateButtonImage = (UISprite)Tools.getBoneInTransform(transform, "RatePriceContainer").GetComponent<UISprite>();
-			itemRateImage = (UISprite)Tools.getBoneInTransform(transform, "ItemRate").GetComponent<UISprite>();
-			barBackground = (UISprite)Tools.getBoneInTransform(transform, "BarBackground").GetComponent<UISprite>();
+			rateButtonStates = Tools.getBoneInTransform(transform, "UpgradeRateButton").GetComponent<UIImageButton>();
+			rateButtonPrice = Tools.getBoneInTransform(transform, "RatePrice").GetComponent<UILabel>();
+			rateButtonImage = Tools.getBoneInTransform(transform, "RatePriceContainer").GetComponent<UISprite>();
+			itemRateImage = Tools.getBoneInTransform(transform, "ItemRate").GetComponent<UISprite>();
+			barBackground = Tools.getBoneInTransform(transform, "BarBackground").GetComponent<UISprite>();
 		}
 
 		if (itemType == ItemType.Token)
 		{
-			tokenLabel = (UILabel)Tools.getBoneInTransform(transform, "TokenAmount").GetComponent<UILabel>();
+			tokenLabel = Tools.getBoneInTransform(transform, "TokenAmount").GetComponent<UILabel>();
 			SetupTokenAmount();
 		}
 		
-		itemImage = (UISprite)Tools.getBoneInTransform(transform, "ItemIcon").GetComponent<UISprite>();
+		itemImage = Tools.getBoneInTransform(transform, "ItemIcon").GetComponent<UISprite>();
 	}
 
 	// Lock the item, then unlock it again if the player already owns it.
