@@ -492,18 +492,16 @@ public class Chunk : MonoBehaviour {
 		cachedNormals = new Vector3[triangles.Length / 3];
 		cachedPos = new Vector3[triangles.Length / 3];
 		for (int i = 0; i < cachedNormals.Length; i++) {
-			if (i * 3 + 2 <= triangles.Length - 1) {
-				Vector3 normalA = normals[triangles[i * 3]];
-				Vector3 normalB = normals[triangles[i * 3 + 1]];
-				Vector3 normalC = normals[triangles[i * 3 + 2]];
-				Vector3 averageNormal = (normalA + normalB + normalC) / 3f;
-				Vector3 vertexA = vertices[triangles[i * 3]];
-				Vector3 vertexB = vertices[triangles[i * 3 + 1]];
-				Vector3 vertexC = vertices[triangles[i * 3 + 2]];
-				Vector3 center = (vertexA + vertexB + vertexC) / 3f;
-				cachedNormals[i] = averageNormal;
-				cachedPos[i] = center;
-			}
+			Vector3 normalA = normals[triangles[i * 3]];
+			Vector3 normalB = normals[triangles[i * 3 + 1]];
+			Vector3 normalC = normals[triangles[i * 3 + 2]];
+			Vector3 averageNormal = (normalA + normalB + normalC) / 3f;
+			Vector3 vertexA = vertices[triangles[i * 3]];
+			Vector3 vertexB = vertices[triangles[i * 3 + 1]];
+			Vector3 vertexC = vertices[triangles[i * 3 + 2]];
+			Vector3 center = (vertexA + vertexB + vertexC) / 3f;
+			cachedNormals[i] = averageNormal;
+			cachedPos[i] = center;
 		}
 	}
 

@@ -59,7 +59,8 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Toggles the paused flag and stops game time, or restarts it at the scale it had before the pause.
+	/// Toggles the paused flag and stops game time, or restarts it at the scale it had before the
+	/// pause.
 	/// </summary>
 	public static void Pause(PauseState state) {
 		instance.paused = !instance.paused;
